@@ -89,6 +89,13 @@ namespace chat.manager
         }
 
         private void VisualizeSpot(MessageNodeIndex index) {
+            if (!enableVisualization || indexToVisualizer.ContainsKey(index)) {
+                return;
+            }
+            Vector2d center = ChatUtils.IndexToCenteredGPSPoint(index, cellLength);
+            GameObject visualizer = new GameObject("Spot " + index);
+            TransformConvertorController.AddComponentButIgnoreTransformManager(visualizer, new GPSPoint(center.x, center.y), visualizer.name, 0);
+            indexToVisualizer.Add(index, visualizer);
         }
 
         public void UpdateActorPosition(TransformConvertorController actor, GPSPoint targetLocation) {

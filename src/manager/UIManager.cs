@@ -45,6 +45,7 @@ namespace chat.manager {
         private const string UIPanelRootDir = "UI";
 
         private const float animateDuration = 0.3f;
+        private const float notificationDuration = 5f;
 
         public UIManager() {
             CreateCanvas();
@@ -83,7 +84,9 @@ namespace chat.manager {
         }
 
         private void AndroidBackButton() {
-            GoBack();
+            if (panelStack.Count > 0 && uiRegistry[SafePeek()].CanAndroidButtonBack()) {
+                GoBack();
+            }
         }
 
         /// <summary>
@@ -138,8 +141,22 @@ namespace chat.manager {
             return false;
         }
 
+        /// <summary>
+        /// Shows a push that arrived while the app is open over every panel for a few seconds.
+        /// </summary>
         public void ShowNotification(string title, string body)
         {
+            TextMeshProUGUI notification = UIBuilder.CreateUIElement<TextMeshProUGUI>();
+            notification.gameObject.name = "Notification";
+            notification.text = string.Format("{0}\n{1}", title, body);
+            notification.transform.SetParent(GetCanvas().transform, false);
+            notification.transform.SetAsLastSibling();
+            Singleton<RunnableManager>.Instance.Run(HideNotificationAfterTime(notification.gameObject));
+        }
+
+        private IEnumerator HideNotificationAfterTime(GameObject notification) {
+            yield return new WaitForSeconds(notificationDuration);
+            UnityEngine.Object.Destroy(notification);
         }
 
         public Canvas GetCanvas() {

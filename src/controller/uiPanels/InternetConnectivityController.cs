@@ -11,6 +11,20 @@ namespace chat.controller.uiPanels
     {
         [SerializeField] private Button retryButton;
 
+        private void Awake()
+        {
+            retryButton.onClick.AddListener(Retry);
+        }
+
+        /// <summary>
+        /// Starts the app again (ChatStart shows this panel anew while still offline).
+        /// </summary>
+        public void Retry()
+        {
+            Destroy(transform.parent.gameObject);
+            FindObjectOfType<ChatStart>().StartApp();
+        }
+
         public override bool CanGoBack()
         {
             return false;

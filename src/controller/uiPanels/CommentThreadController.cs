@@ -1,0 +1,6 @@
+namespace chat.controller.uiPanels
+{
+    public class CommentThreadController : Panel
+    {
+    }
+}

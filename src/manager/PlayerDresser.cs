@@ -1,0 +1,9 @@
+namespace chat.manager
+{
+    public class PlayerDresser
+    {
+        public PlayerDresser()
+        {
+        }
+    }
+}

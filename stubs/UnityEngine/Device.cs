@@ -1,0 +1,403 @@
+// Stand-in for the Unity engine (Input, LocationService, Touch, KeyCode, Application, Screen,
+// Time, Debug): the phone's device state on simulated time. The host and tests drive it through
+// the stand-in extras Input.location.SetFix/SetFailed/SetEnabledByUser, Input.SimulateBackKey,
+// Input.SimulateSwipe, Application.SetInternetReachability and Application.SetPersistentDataPath.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+
+namespace UnityEngine
+{
+    public enum TouchPhase
+    {
+        Began = 0,
+        Moved = 1,
+        Stationary = 2,
+        Ended = 3,
+        Canceled = 4
+    }
+
+    public enum KeyCode
+    {
+        None = 0,
+        Backspace = 8,
+        Return = 13,
+        Escape = 27,
+        Space = 32
+    }
+
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+        public Vector2 deltaPosition { get; set; }
+        public TouchPhase phase { get; set; }
+        public int tapCount { get; set; }
+    }
+
+    public enum LocationServiceStatus
+    {
+        Stopped = 0,
+        Initializing = 1,
+        Running = 2,
+        Failed = 3
+    }
+
+    public struct LocationInfo
+    {
+        internal LocationInfo(double latitude, double longitude, double timestamp)
+        {
+            this.latitude = (float)latitude;
+            this.longitude = (float)longitude;
+            this.timestamp = timestamp;
+            altitude = 0f;
+            horizontalAccuracy = 5f;
+        }
+
+        public float latitude { get; private set; }
+        public float longitude { get; private set; }
+        public float altitude { get; private set; }
+        public float horizontalAccuracy { get; private set; }
+        public double timestamp { get; private set; }
+    }
+
+    public class LocationService
+    {
+        private bool enabledByUser = true;
+        private bool started;
+        private bool failed;
+        private bool hasFix;
+        private LocationInfo data;
+
+        public bool isEnabledByUser
+        {
+            get { return enabledByUser; }
+        }
+
+        public LocationServiceStatus status
+        {
+            get
+            {
+                if (!started)
+                {
+                    return LocationServiceStatus.Stopped;
+                }
+                if (failed)
+                {
+                    return LocationServiceStatus.Failed;
+                }
+                return hasFix ? LocationServiceStatus.Running : LocationServiceStatus.Initializing;
+            }
+        }
+
+        public LocationInfo lastData
+        {
+            get { return data; }
+        }
+
+        public void Start()
+        {
+            Start(10f, 10f);
+        }
+
+        public void Start(float desiredAccuracyInMeters)
+        {
+            Start(desiredAccuracyInMeters, 10f);
+        }
+
+        public void Start(float desiredAccuracyInMeters, float updateDistanceInMeters)
+        {
+            started = true;
+            failed = !enabledByUser;
+        }
+
+        public void Stop()
+        {
+            started = false;
+            failed = false;
+        }
+
+        // Stand-in extra: the user turns location access on or off in the phone's settings.
+        public void SetEnabledByUser(bool enabled)
+        {
+            enabledByUser = enabled;
+        }
+
+        // Stand-in extra: the GPS reports a fix, stamped with the simulated clock.
+        public void SetFix(double latitude, double longitude)
+        {
+            double stamp = Time.SimulatedUnixSeconds();
+            if (hasFix && stamp <= data.timestamp)
+            {
+                stamp = data.timestamp + 0.001;
+            }
+            data = new LocationInfo(latitude, longitude, stamp);
+            hasFix = true;
+        }
+
+        // Stand-in extra: the location service fails (status Failed once started).
+        public void SetFailed()
+        {
+            failed = true;
+        }
+    }
+
+    public static class Input
+    {
+        private static LocationService locationService = new LocationService();
+        private static readonly Queue<Touch[]> pendingTouches = new Queue<Touch[]>();
+        private static Touch[] frameTouches = new Touch[0];
+        private static bool backKeyPending;
+        private static bool backKeyThisFrame;
+        private static Vector2 lastPointer;
+
+        internal static void ResetState()
+        {
+            locationService = new LocationService();
+            pendingTouches.Clear();
+            frameTouches = new Touch[0];
+            backKeyPending = false;
+            backKeyThisFrame = false;
+            lastPointer = Vector2.zero;
+        }
+
+        // Called by the frame loop at the start of each frame.
+        internal static void BeginFrame()
+        {
+            backKeyThisFrame = backKeyPending;
+            backKeyPending = false;
+            frameTouches = pendingTouches.Count > 0 ? pendingTouches.Dequeue() : new Touch[0];
+            if (frameTouches.Length > 0)
+            {
+                lastPointer = frameTouches[0].position;
+            }
+        }
+
+        public static LocationService location
+        {
+            get { return locationService; }
+        }
+
+        public static int touchCount
+        {
+            get { return frameTouches.Length; }
+        }
+
+        public static Touch[] touches
+        {
+            get { return (Touch[])frameTouches.Clone(); }
+        }
+
+        public static Touch GetTouch(int index)
+        {
+            return frameTouches[index];
+        }
+
+        public static bool GetKeyDown(KeyCode key)
+        {
+            return key == KeyCode.Escape && backKeyThisFrame;
+        }
+
+        public static bool GetKey(KeyCode key)
+        {
+            return GetKeyDown(key);
+        }
+
+        // Touches stand for the mouse, as on a phone.
+        public static bool GetMouseButtonDown(int button)
+        {
+            return button == 0 && frameTouches.Length > 0 && frameTouches[0].phase == TouchPhase.Began;
+        }
+
+        public static Vector3 mousePosition
+        {
+            get { return lastPointer; }
+        }
+
+        // Stand-in extra: the Android back key is pressed during the next frame.
+        public static void SimulateBackKey()
+        {
+            backKeyPending = true;
+        }
+
+        // Stand-in extra: one finger swipes horizontally (Began, Moved, Ended over the next 3 frames).
+        public static void SimulateSwipe(float fromX, float toX, float y)
+        {
+            Vector2 from = new Vector2(fromX, y);
+            Vector2 to = new Vector2(toX, y);
+            pendingTouches.Enqueue(new[] { new Touch { fingerId = 0, position = from, deltaPosition = Vector2.zero, phase = TouchPhase.Began, tapCount = 1 } });
+            pendingTouches.Enqueue(new[] { new Touch { fingerId = 0, position = to, deltaPosition = to - from, phase = TouchPhase.Moved, tapCount = 1 } });
+            pendingTouches.Enqueue(new[] { new Touch { fingerId = 0, position = to, deltaPosition = Vector2.zero, phase = TouchPhase.Ended, tapCount = 1 } });
+        }
+    }
+
+    public enum NetworkReachability
+    {
+        NotReachable = 0,
+        ReachableViaCarrierDataNetwork = 1,
+        ReachableViaLocalAreaNetwork = 2
+    }
+
+    public enum RuntimePlatform
+    {
+        OSXEditor = 0,
+        OSXPlayer = 1,
+        WindowsPlayer = 2,
+        WindowsEditor = 7,
+        IPhonePlayer = 8,
+        Android = 11,
+        LinuxPlayer = 13
+    }
+
+    public static class Application
+    {
+        private static NetworkReachability reachability;
+        private static string dataPath;
+
+        internal static void ResetState()
+        {
+            reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            dataPath = Path.Combine(Path.GetTempPath(), "chat-standin-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dataPath);
+        }
+
+        public static NetworkReachability internetReachability
+        {
+            get { return reachability; }
+        }
+
+        public static string persistentDataPath
+        {
+            get { return dataPath; }
+        }
+
+        public static string version
+        {
+            get { return "1.0"; }
+        }
+
+        public static RuntimePlatform platform
+        {
+            get { return RuntimePlatform.Android; }
+        }
+
+        public static void Quit()
+        {
+            Debug.Log("Application.Quit()");
+        }
+
+        // Stand-in extra: the phone's network connection changes.
+        public static void SetInternetReachability(NetworkReachability value)
+        {
+            reachability = value;
+        }
+
+        // Stand-in extra: the folder that stands for the app's private storage.
+        public static void SetPersistentDataPath(string path)
+        {
+            Directory.CreateDirectory(path);
+            dataPath = path;
+        }
+    }
+
+    public static class Screen
+    {
+        public static int width
+        {
+            get { return 1440; }
+        }
+
+        public static int height
+        {
+            get { return 2560; }
+        }
+    }
+
+    // Simulated time: every frame lasts EngineLoop.FrameTime.
+    public static class Time
+    {
+        private static readonly double clockStart = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0;
+
+        public static float deltaTime
+        {
+            get { return EngineLoop.FrameTime; }
+        }
+
+        public static float time
+        {
+            get { return (float)World.time; }
+        }
+
+        public static int frameCount
+        {
+            get { return World.frameCount; }
+        }
+
+        public static float realtimeSinceStartup
+        {
+            get { return (float)World.time; }
+        }
+
+        // Seconds since 1970 on the simulated clock (wall clock at start-up plus simulated time).
+        internal static double SimulatedUnixSeconds()
+        {
+            return clockStart + World.time;
+        }
+    }
+
+    // Console of the player: one line per message on standard output.
+    public static class Debug
+    {
+        public static void Log(object message)
+        {
+            Write("", message);
+        }
+
+        public static void LogFormat(string format, params object[] args)
+        {
+            Write("", string.Format(CultureInfo.InvariantCulture, format, args));
+        }
+
+        public static void LogWarning(object message)
+        {
+            Write("WARNING: ", message);
+        }
+
+        public static void LogWarningFormat(string format, params object[] args)
+        {
+            Write("WARNING: ", string.Format(CultureInfo.InvariantCulture, format, args));
+        }
+
+        public static void LogError(object message)
+        {
+            Write("ERROR: ", message);
+        }
+
+        public static void LogErrorFormat(string format, params object[] args)
+        {
+            Write("ERROR: ", string.Format(CultureInfo.InvariantCulture, format, args));
+        }
+
+        public static void LogException(Exception exception)
+        {
+            while (exception is System.Reflection.TargetInvocationException && exception.InnerException != null)
+            {
+                exception = exception.InnerException;
+            }
+            string where = "";
+            if (exception.StackTrace != null)
+            {
+                string first = exception.StackTrace.Split('\n')[0].Trim();
+                where = " (" + first + ")";
+            }
+            Write("ERROR: ", exception.GetType().FullName + ": " + exception.Message + where);
+        }
+
+        private static void Write(string prefix, object message)
+        {
+            string text = message == null ? "Null" : message.ToString();
+            Console.Out.WriteLine(prefix + text);
+        }
+    }
+}

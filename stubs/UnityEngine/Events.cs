@@ -1,0 +1,69 @@
+// Stand-in for the Unity engine (UnityEngine.Events): UnityAction delegates and UnityEvent lists
+// of listeners, invoked in the order they were added.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    public abstract class UnityEventBase
+    {
+        internal readonly List<Delegate> listeners = new List<Delegate>();
+
+        public void RemoveAllListeners()
+        {
+            listeners.Clear();
+        }
+
+        // Stand-in extra: the runtime listeners in order (the host finds a button's handler here).
+        public IReadOnlyList<Delegate> GetRuntimeListeners()
+        {
+            return listeners.ToArray();
+        }
+    }
+
+    public class UnityEvent : UnityEventBase
+    {
+        public void AddListener(UnityAction call)
+        {
+            listeners.Add(call);
+        }
+
+        public void RemoveListener(UnityAction call)
+        {
+            listeners.Remove(call);
+        }
+
+        public void Invoke()
+        {
+            foreach (Delegate listener in listeners.ToArray())
+            {
+                ((UnityAction)listener)();
+            }
+        }
+    }
+
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call)
+        {
+            listeners.Add(call);
+        }
+
+        public void RemoveListener(UnityAction<T0> call)
+        {
+            listeners.Remove(call);
+        }
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (Delegate listener in listeners.ToArray())
+            {
+                ((UnityAction<T0>)listener)(arg0);
+            }
+        }
+    }
+}
