@@ -269,7 +269,7 @@ namespace chat.controller
             List<CommentBundle> messageComments = comments.ContainsKey(messageId) ? comments[messageId] : new List<CommentBundle>();
 
             var text = new System.Text.StringBuilder();
-            text.AppendFormat("{0}: {1}\n", GetDisplayName(content.userId), ChatUtils.AddTopicHighlightToMessage(Censor.CensorText(content.body)));
+            text.AppendFormat("{0}: {1}\n", GetDisplayName(content.userId), Censor.CensorText(ChatUtils.AddTopicHighlightToMessage(content.body)));
             text.AppendFormat("{0} | {1} votes{2} | {3} comments", TimeUtils.TimestampToFormattedString(content.created), votes,
                 userVote == ChatConstants.NOVOTE ? string.Empty : string.Format(" (you {0:+0;-0})", userVote), messageComments.Count);
             if (messageBundle.unreadCommentCount > 0)

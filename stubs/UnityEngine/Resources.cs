@@ -4,6 +4,7 @@
 // field of a component or GameObject type filled by a new child object, before Awake.
 // Load<Sprite>/Load<Texture2D> decode image files under EngineLoop.ResourcesRoot.
 using System;
+using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -180,7 +181,12 @@ namespace UnityEngine
                 }
                 else if (typeof(Component).IsAssignableFrom(fieldType))
                 {
-                    if (depth <= MaxDepth && !fieldType.IsAbstract)
+                    // An abstract field type (TMP_Text) gets the first concrete type of its kind.
+                    if (fieldType.IsAbstract)
+                    {
+                        fieldType = fieldType.Assembly.GetTypes().FirstOrDefault(t => fieldType.IsAssignableFrom(t) && !t.IsAbstract);
+                    }
+                    if (depth <= MaxDepth && fieldType != null)
                     {
                         GameObject child = NewChild(owner, field.Name);
                         Component component = typeof(Transform).IsAssignableFrom(fieldType) ? child.transform : child.AddComponent(fieldType);

@@ -12,7 +12,7 @@ namespace Firebase.Database
         private const string PushChars = "-0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ_abcdefghijklmnopqrstuvwxyz";
 
         // Stand-in control: the JSON file the tree starts from (missing file: empty tree).
-        public static string DataFilePath = Path.Combine(AppContext.BaseDirectory, "Resources", "database.json");
+        public static string DataFilePath => Path.Combine(UnityEngine.EngineLoop.ResourcesRoot, "database.json");
 
         private static FirebaseDatabase defaultInstance;
 
