@@ -48,24 +48,41 @@ namespace chat.host
         {
             string[] parts = line.Split(new[] { ' ' }, 2);
             string arg = parts.Length > 1 ? parts[1].Trim() : string.Empty;
+            if (parts[0].Equals("wait"))
+            {
+                EngineLoop.RunSeconds(ParseFloat(arg));
+                return string.Empty;
+            }
+            if (parts[0].Equals("screen"))
+            {
+                return EngineLoop.DumpScreen();
+            }
             string output = string.Empty;
-            switch (parts[0])
+            EngineLoop.Run(() => output = Act(parts[0], arg));
+            EngineLoop.RunSeconds(settleSeconds);
+            return output;
+        }
+
+        private string Act(string command, string arg)
+        {
+            string output = string.Empty;
+            switch (command)
             {
                 case "tap":
-                    EngineLoop.Run(() => Tap(arg));
+                    Tap(arg);
                     break;
                 case "type":
-                    EngineLoop.Run(() => Type(arg));
+                    Type(arg);
                     break;
                 case "submit":
-                    EngineLoop.Run(() => Submit(arg));
+                    Submit(arg);
                     break;
                 case "gps":
                     string[] latLon = arg.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
                     Input.location.SetFix(ParseDouble(latLon[0]), ParseDouble(latLon[1]));
                     break;
                 case "zoom":
-                    EngineLoop.Run(() => ChatManagers.Instance.cameraAndMapManager.chatCamera.Zoom(ParseFloat(arg)));
+                    ChatManagers.Instance.cameraAndMapManager.chatCamera.Zoom(ParseFloat(arg));
                     break;
                 case "back":
                     Input.SimulateBackKey();
@@ -86,17 +103,11 @@ namespace chat.host
                     break;
                 case "db":
                     string[] pathAndJson = arg.Split(new[] { ' ' }, 2);
-                    EngineLoop.Run(() => FirebaseDatabase.DefaultInstance.RootReference.Child(pathAndJson[0]).SetRawJsonValueAsync(pathAndJson[1]));
+                    FirebaseDatabase.DefaultInstance.RootReference.Child(pathAndJson[0]).SetRawJsonValueAsync(pathAndJson[1]);
                     break;
-                case "wait":
-                    EngineLoop.RunSeconds(ParseFloat(arg));
-                    return output;
-                case "screen":
-                    return EngineLoop.DumpScreen();
                 default:
-                    return "unknown command: " + parts[0];
+                    return "unknown command: " + command;
             }
-            EngineLoop.RunSeconds(settleSeconds);
             return output;
         }
 

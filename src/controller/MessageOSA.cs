@@ -21,6 +21,7 @@ namespace chat.controller
 
         private List<MessageBundle> items = new List<MessageBundle>();
         private List<TextMeshProUGUI> itemViews = new List<TextMeshProUGUI>();
+        private List<Image> itemPhotos = new List<Image>();
         private Dictionary<string, string> displayNames = new Dictionary<string, string>();
         private Dictionary<string, Dictionary<string, int>> voteMaps = new Dictionary<string, Dictionary<string, int>>();
         private Dictionary<string, int> userVotes = new Dictionary<string, int>();
@@ -246,11 +247,12 @@ namespace chat.controller
                     Image photoImage = new GameObject("photo").AddComponent<Image>();
                     photoImage.transform.SetParent(view.transform, false);
                     itemViews.Add(view);
+                    itemPhotos.Add(photoImage);
                 }
                 itemViews[i].gameObject.SetActive(true);
                 itemViews[i].text = FormatItem(items[i]);
                 Texture2D photo = ChatManagers.Instance.cacheManager.chatCache.IsPhoto(items[i].messageId) ? PhotoUtils.LoadPhotoFromDisk(items[i].messageId) : null;
-                Image image = itemViews[i].GetComponentInChildren<Image>();
+                Image image = itemPhotos[i];
                 image.sprite = photo == null ? null : Sprite.Create(photo, new Rect(0, 0, photo.width, photo.height), new Vector2(0.5f, 0.5f));
                 image.enabled = photo != null;
             }

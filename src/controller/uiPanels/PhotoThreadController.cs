@@ -13,12 +13,22 @@ namespace chat.controller.uiPanels
     {
         [SerializeField] private MessageOSA messageOSA;
 
+        private List<MessageBundle> photoMessages = new List<MessageBundle>();
+
+        /// <summary>
+        /// Called before the panel is shown; the list fills once it is (OnShow).
+        /// </summary>
         public void SetPhotoMessages(List<MessageBundle> photoMessages)
         {
-            StartCoroutine(SetPhotoMessagesTimed(photoMessages));
+            this.photoMessages = photoMessages;
         }
 
-        private IEnumerator SetPhotoMessagesTimed(List<MessageBundle> photoMessages)
+        public override void OnShow()
+        {
+            StartCoroutine(SetPhotoMessagesTimed());
+        }
+
+        private IEnumerator SetPhotoMessagesTimed()
         {
             while (!messageOSA.IsInitialized)
             {
