@@ -24,7 +24,10 @@ namespace chat.host
     {
         private const float settleSeconds = 0.5f;
 
-        public HostSession(bool simulation = false, bool offline = false)
+        /// <summary>
+        /// beforeStart sets up the device (its location service, say) before the scene loads.
+        /// </summary>
+        public HostSession(bool simulation = false, bool offline = false, Action beforeStart = null)
         {
             EngineLoop.Reset();
             FirebaseDatabase.Reset();
@@ -37,6 +40,7 @@ namespace chat.host
             {
                 Application.SetInternetReachability(NetworkReachability.NotReachable);
             }
+            beforeStart?.Invoke();
             EngineLoop.Run(() => new GameObject("Main").AddComponent<ChatStart>());
             EngineLoop.RunSeconds(settleSeconds);
         }

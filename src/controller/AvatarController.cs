@@ -40,12 +40,14 @@ namespace chat.controller
 
         public void Hide()
         {
+            transformConvertorController.ReleaseCell();
             gameObject.SetActive(false);
         }
 
         public void Show()
         {
             gameObject.SetActive(true);
+            UpdatePosition(transformConvertorController.GetLocation());
         }
 
         public void ShowDisplayName(string displayName)
@@ -78,6 +80,7 @@ namespace chat.controller
 
         public void DestroyRightNow()
         {
+            transformConvertorController.ReleaseCell();
             Destroy(gameObject);
         }
     }

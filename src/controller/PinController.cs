@@ -51,6 +51,7 @@ namespace chat.controller
 
         public void SetInvisibileAndNotInteractable()
         {
+            GetComponent<TransformConvertorController>().ReleaseCell();
             gameObject.SetActive(false);
         }
 
@@ -71,7 +72,15 @@ namespace chat.controller
         /// </summary>
         public void ToggleDisplayAndInteraction(string tag)
         {
-            gameObject.SetActive(messageNode.ContainsMessagesOfTag(tag));
+            if (messageNode.ContainsMessagesOfTag(tag))
+            {
+                gameObject.SetActive(true);
+                UpdateNodePosition(tag);
+            }
+            else
+            {
+                SetInvisibileAndNotInteractable();
+            }
         }
 
         public void ReduceNotificationCount(int readCount)

@@ -77,19 +77,14 @@ namespace chat.controller
             transform.position = ChatManagers.Instance.GetWorldPositionV3(offset);
         }
 
-        private void OnDisable()
+        /// <summary>
+        /// Gives up the grid cell while the object is hidden or gone; SetLocation takes one again.
+        /// </summary>
+        public void ReleaseCell()
         {
             if (!ignoreTransformManager)
             {
                 ChatManagers.Instance.transformManager.Remove(this);
-            }
-        }
-
-        private void OnEnable()
-        {
-            if (!ignoreTransformManager && location != null)
-            {
-                SetLocation(location);
             }
         }
     }

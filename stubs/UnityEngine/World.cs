@@ -2,6 +2,7 @@
 // coroutines that the frame loop walks, destruction (deferred and immediate) and the reflection
 // calls of the lifecycle messages (Awake, OnEnable, Start, Update, ...).
 using System;
+using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
@@ -242,12 +243,14 @@ namespace UnityEngine
         // Destroys every object in the world (used by EngineLoop.Reset).
         internal static void DestroyAll()
         {
-            foreach (GameObject root in Roots())
+            // Objects made while others are destroyed (OnDisable/OnDestroy) go too.
+            while (objects.Count > 0)
             {
-                if (root)
+                foreach (GameObject root in Roots().ToList())
                 {
                     DestroyGameObject(root);
                 }
+                objects.RemoveAll(each => each.isDestroyed);
             }
             objects.Clear();
             behaviours.Clear();
