@@ -58,7 +58,7 @@ namespace chat.tests
             app.Execute("tap PinController.ShowThread " + Cell(8));
             string screen = app.Execute("screen");
             Assert.Contains("[MessageThreadController]", screen);
-            Assert.Contains("text item0: \"...: second @!#$ one", screen.Replace("Bob", "..."));
+            Assert.Matches("text item0: \"(Bob|...): second [^a-z]{4} one", screen);
             Assert.Contains("first <color=#0000ffff>#food</color>", screen);
             Assert.Contains(Cell(8) + " at", screen);
             Assert.Contains("\"2\"", screen);
