@@ -230,7 +230,7 @@ namespace chat.entity
             geoHashToPin[geohash].ReduceNotificationCount(notificationReadCount);
 
             //If accessed from non-max precision, loop from current to max precision
-            for (int i = precisionLevelIndex + 1; i < precisions.Count - 1; i++)
+            for (int i = precisionLevelIndex + 1; i < precisions.Count; i++)
             {
                 string ancestorNodeIndex = geohash.Substring(0, precisions[i]);
                 if (geoHashToPin.ContainsKey(ancestorNodeIndex))
