@@ -54,7 +54,9 @@ namespace chat.tests
         [Fact]
         public void TappingAPinOpensItsMessagesAndMarksThemRead()
         {
-            var app = OnMapWithMessages(Message("m1", "first #food"), Message("m2", "second damn one", MessageLat + 0.00001));
+            long now = chat.utils.TimeUtils.GetTimestampinMS();
+            var app = OnMapWithMessages(Message("m1", "first #food", created: (now - 2000).ToString()),
+                Message("m2", "second damn one", MessageLat + 0.00001, (now - 1000).ToString()));
             app.Execute("tap PinController.ShowThread " + Cell(8));
             string screen = app.Execute("screen");
             Assert.Contains("[MessageThreadController]", screen);

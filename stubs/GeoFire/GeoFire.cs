@@ -25,11 +25,6 @@ namespace com.draconianmarshmallows.geofire
             return reference;
         }
 
-        public void setLocation(string key, GeoLocation location)
-        {
-            setLocation(key, location, null);
-        }
-
         public void setLocation(string key, GeoLocation location, BaseLocationContent content)
         {
             if (key == null)
@@ -44,15 +39,6 @@ namespace com.draconianmarshmallows.geofire
                 entry["content"] = content.toMap();
             }
             reference.Child(key).SetValueAsync(entry);
-        }
-
-        public void removeLocation(string key)
-        {
-            if (key == null)
-            {
-                throw new ArgumentNullException("key");
-            }
-            reference.Child(key).RemoveValueAsync();
         }
 
         /// <summary>

@@ -17,10 +17,6 @@ namespace com.draconianmarshmallows.geofire.core
         {
         }
 
-        public GeoHash(double latitude, double longitude) : this(latitude, longitude, DEFAULT_PRECISION)
-        {
-        }
-
         /// <summary>
         /// Halves the longitude and latitude ranges in turn (longitude first), one bit per halving,
         /// five bits per character.

@@ -30,11 +30,9 @@ namespace com.draconianmarshmallows.geofire
 
         private readonly GeoFire geoFire;
         private GeoLocation center;
-        private double radius;
+        private readonly double radius;
         private readonly Dictionary<string, Entry> entries = new Dictionary<string, Entry>();
         private bool listening;
-        // Bumped by removeAllListeners so a pending initial read of an earlier start is dropped.
-        private int generation;
 
         public GeoQuery(GeoFire geoFire, GeoLocation center, double radius)
         {
@@ -55,41 +53,16 @@ namespace com.draconianmarshmallows.geofire
                 return;
             }
             listening = true;
-            int started = generation;
             DatabaseReference reference = geoFire.getDatabaseReference();
-            reference.GetValueAsync().ContinueWith(task => OnInitialValue(task, started), TaskScheduler.Current);
+            reference.GetValueAsync().ContinueWith(OnInitialValue, TaskScheduler.Current);
             reference.ChildAdded += OnChildAdded;
             reference.ChildChanged += OnChildChanged;
             reference.ChildRemoved += OnChildRemoved;
         }
 
-        public void removeAllListeners()
-        {
-            keyEnteredListeners = null;
-            keyMovedListeners = null;
-            keyExitedListeners = null;
-            geoQueryReadyListeners = null;
-            geoQueryErrorListeners = null;
-            if (listening)
-            {
-                DatabaseReference reference = geoFire.getDatabaseReference();
-                reference.ChildAdded -= OnChildAdded;
-                reference.ChildChanged -= OnChildChanged;
-                reference.ChildRemoved -= OnChildRemoved;
-            }
-            listening = false;
-            generation++;
-            entries.Clear();
-        }
-
         public GeoLocation getCenter()
         {
             return center;
-        }
-
-        public double getRadius()
-        {
-            return radius;
         }
 
         public void setCenter(GeoLocation center)
@@ -98,25 +71,8 @@ namespace com.draconianmarshmallows.geofire
             QueueReevaluate();
         }
 
-        public void setRadius(double radius)
+        private void OnInitialValue(Task<DataSnapshot> task)
         {
-            this.radius = radius;
-            QueueReevaluate();
-        }
-
-        public void setLocation(GeoLocation center, double radius)
-        {
-            this.center = center;
-            this.radius = radius;
-            QueueReevaluate();
-        }
-
-        private void OnInitialValue(Task<DataSnapshot> task, int started)
-        {
-            if (started != generation)
-            {
-                return;
-            }
             if (task.IsFaulted)
             {
                 Debug.LogError("GeoQuery: reading " + geoFire.getDatabaseReference().Key + " failed: " + task.Exception.GetBaseException().Message);
@@ -239,8 +195,8 @@ namespace com.draconianmarshmallows.geofire
         }
 
         /// <summary>
-        /// The new centre / radius apply at once to later events; the entered / exited calls for
-        /// the known entries are queued, like every other GeoFire callback.
+        /// The new centre applies at once to later events; the entered / exited calls for the
+        /// known entries are queued, like every other GeoFire callback.
         /// </summary>
         private void QueueReevaluate()
         {

@@ -1,10 +1,8 @@
 // Stand-in for the Mapbox map component (Mapbox.Unity.Map.AbstractMap and its tile provider /
 // visualizer, Mapbox.Platform.IFileSource): map renderer: plain stand-in. No tiles are fetched or
-// drawn; it keeps the map's centre, zoom and scale and does the real Web Mercator maths that
-// places geo positions in the world (x east, z north, y up).
+// drawn; it keeps the map's centre and scale and does the real Web Mercator maths that places
+// geo positions in the world (x east, z north, y up).
 using System;
-using System.Collections.Generic;
-using Mapbox.Map;
 using Mapbox.Platform;
 using Mapbox.Unity.Utilities;
 using Mapbox.Utils;
@@ -30,35 +28,9 @@ namespace Mapbox.Unity.Map
         protected float _unityTileSize = 100f;
         protected Vector2d _centerMercator;
         protected float _worldRelativeScale = 1f;
-        protected float _zoom;
         protected AbstractMapVisualizer _mapVisualizer = new AbstractMapVisualizer();
         protected IFileSource _fileSource;
         protected AbstractTileProvider _tileProvider = new AbstractTileProvider();
-
-        public event Action OnInitialized;
-        public event Action OnUpdated;
-
-        public bool IsInitialized { get; private set; }
-
-        public float Zoom
-        {
-            get { return _zoom; }
-        }
-
-        public Vector2d CenterLatitudeLongitude
-        {
-            get { return _centerLatitudeLongitude; }
-        }
-
-        public Vector2d CenterMercator
-        {
-            get { return _centerMercator; }
-        }
-
-        public float WorldRelativeScale
-        {
-            get { return _worldRelativeScale; }
-        }
 
         public virtual void Initialize(Vector2d latLon, int zoom)
         {
@@ -76,50 +48,25 @@ namespace Mapbox.Unity.Map
         /// </summary>
         public virtual void SetZoom(float zoom)
         {
-            _zoom = zoom;
             double tileMeters = 2 * Conversions.OriginShift / Math.Pow(2, zoom);
             _worldRelativeScale = (float)(_unityTileSize / tileMeters);
         }
 
         /// <summary>
-        /// Records the centre. As with Mapbox, the world origin (CenterMercator) only moves on
-        /// UpdateMap.
+        /// Records the centre. As with Mapbox, the world origin (_centerMercator) stays where it is.
         /// </summary>
         public virtual void SetCenterLatitudeLongitude(Vector2d centerLatitudeLongitude)
         {
             _centerLatitudeLongitude = centerLatitudeLongitude;
         }
 
-        public virtual void UpdateMap(float zoom)
-        {
-            UpdateMap(_centerLatitudeLongitude, zoom);
-        }
-
-        /// <summary>
-        /// Recentres the world on latLon at the given zoom.
-        /// </summary>
-        public virtual void UpdateMap(Vector2d latLon, float zoom)
-        {
-            SetZoom(zoom);
-            SetCenterLatitudeLongitude(latLon);
-            _centerMercator = Conversions.LatLonToMeters(latLon);
-            if (OnUpdated != null)
-            {
-                OnUpdated();
-            }
-        }
-
+        // Nobody listens for the map being ready.
         protected void SendInitialized()
         {
-            IsInitialized = true;
-            if (OnInitialized != null)
-            {
-                OnInitialized();
-            }
         }
 
         /// <summary>
-        /// World position of latLon: Mercator metres from CenterMercator times WorldRelativeScale.
+        /// World position of latLon: Mercator metres from _centerMercator times _worldRelativeScale.
         /// There is no terrain, so the height is always 0.
         /// </summary>
         public Vector3 GeoToWorldPosition(Vector2d latLon, bool queryHeight = true)
@@ -151,60 +98,22 @@ namespace Mapbox.Unity.Map
     }
 
     /// <summary>
-    /// Would draw the tiles; the stand-in only keeps what it was initialised with.
+    /// Would draw the tiles; the stand-in draws nothing.
     /// </summary>
     public class AbstractMapVisualizer
     {
-        public AbstractMap Map { get; private set; }
-        public IFileSource FileSource { get; private set; }
-
         public void Initialize(AbstractMap map, IFileSource fileSource)
         {
-            Map = map;
-            FileSource = fileSource;
         }
     }
 
     /// <summary>
-    /// Works out which tiles the map needs: the centre tile and its neighbours at the map's
-    /// whole zoom, kept up to date as the map is updated. X may run past the antimeridian (the
-    /// ids are unwrapped).
+    /// Would fetch the tiles around the map's centre; the stand-in fetches nothing.
     /// </summary>
     public class AbstractTileProvider
     {
-        private AbstractMap map;
-
-        public List<UnwrappedTileId> ActiveTiles { get; private set; } = new List<UnwrappedTileId>();
-
         public void Initialize(AbstractMap map)
         {
-            if (this.map != null)
-            {
-                this.map.OnUpdated -= UpdateTiles;
-            }
-            this.map = map;
-            map.OnUpdated += UpdateTiles;
-            UpdateTiles();
-        }
-
-        private void UpdateTiles()
-        {
-            int zoom = (int)Math.Floor(map.Zoom);
-            UnwrappedTileId center = TileCover.CoordinateToTileId(map.CenterLatitudeLongitude, zoom);
-            var tiles = new List<UnwrappedTileId>();
-            int rows = 1 << zoom;
-            for (int dy = -1; dy <= 1; dy++)
-            {
-                if (center.Y + dy < 0 || center.Y + dy >= rows)
-                {
-                    continue;
-                }
-                for (int dx = -1; dx <= 1; dx++)
-                {
-                    tiles.Add(new UnwrappedTileId(zoom, center.X + dx, center.Y + dy));
-                }
-            }
-            ActiveTiles = tiles;
         }
     }
 }

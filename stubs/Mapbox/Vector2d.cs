@@ -1,7 +1,6 @@
 // Stand-in for Mapbox's double-precision geo types (Mapbox.Utils.Vector2d, RectD), part of the
 // map renderer: plain stand-in. Vector2d holds latitude in x and longitude in y, or Web Mercator
 // metres (x = easting, y = northing).
-using System;
 using System.Globalization;
 
 namespace Mapbox.Utils
@@ -17,16 +16,6 @@ namespace Mapbox.Utils
             this.y = y;
         }
 
-        public static Vector2d zero
-        {
-            get { return new Vector2d(0, 0); }
-        }
-
-        public double magnitude
-        {
-            get { return Math.Sqrt(x * x + y * y); }
-        }
-
         public static Vector2d operator +(Vector2d a, Vector2d b)
         {
             return new Vector2d(a.x + b.x, a.y + b.y);
@@ -38,11 +27,6 @@ namespace Mapbox.Utils
         }
 
         public static Vector2d operator *(Vector2d a, double d)
-        {
-            return new Vector2d(a.x * d, a.y * d);
-        }
-
-        public static Vector2d operator *(double d, Vector2d a)
         {
             return new Vector2d(a.x * d, a.y * d);
         }
@@ -65,11 +49,6 @@ namespace Mapbox.Utils
         {
             Min = min;
             Size = size;
-        }
-
-        public Vector2d Max
-        {
-            get { return Min + Size; }
         }
 
         public Vector2d Center

@@ -1,7 +1,6 @@
 // Stand-in for TextMesh Pro (TMPro): text components (TMP_Text, TextMeshProUGUI, TextMeshPro)
-// and TMP_InputField with its select/deselect/submit/end-edit/value-changed events. They hold
-// state and raise events; the screen dump (UnityEngine.EngineLoop.DumpScreen) reads them.
-using UnityEngine;
+// and TMP_InputField with its select/deselect/submit/value-changed events. They hold state and
+// raise events; the screen dump (UnityEngine.EngineLoop.DumpScreen) reads them.
 using UnityEngine.Events;
 using UnityEngine.UI;
 
@@ -35,12 +34,10 @@ namespace TMPro
         }
 
         private string value = "";
-        private bool focused;
 
         public SelectionEvent onSelect { get; set; } = new SelectionEvent();
         public SelectionEvent onDeselect { get; set; } = new SelectionEvent();
         public SubmitEvent onSubmit { get; set; } = new SubmitEvent();
-        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
 
         // Setting the text raises onValueChanged when it changes.
@@ -57,34 +54,6 @@ namespace TMPro
                 this.value = newValue;
                 onValueChanged.Invoke(newValue);
             }
-        }
-
-        // Focus moves to the field: onSelect is raised.
-        public override void Select()
-        {
-            ActivateInputField();
-        }
-
-        public void ActivateInputField()
-        {
-            if (focused || !IsActive() || !IsInteractable())
-            {
-                return;
-            }
-            focused = true;
-            onSelect.Invoke(value);
-        }
-
-        // Focus leaves the field: editing ends (onEndEdit) and it is deselected (onDeselect).
-        public void DeactivateInputField()
-        {
-            if (!focused)
-            {
-                return;
-            }
-            focused = false;
-            onEndEdit.Invoke(value);
-            onDeselect.Invoke(value);
         }
     }
 }

@@ -41,24 +41,9 @@ namespace UnityEngine
             return gameObjectRef.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return gameObjectRef.GetComponent(type);
-        }
-
         public T GetComponentInChildren<T>()
         {
             return gameObjectRef.GetComponentInChildren<T>();
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            return gameObjectRef.GetComponentInChildren<T>(includeInactive);
-        }
-
-        public T[] GetComponentsInChildren<T>()
-        {
-            return gameObjectRef.GetComponentsInChildren<T>();
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)
@@ -83,11 +68,6 @@ namespace UnityEngine
                 enabledValue = value;
                 OnEnabledChanged();
             }
-        }
-
-        public bool isActiveAndEnabled
-        {
-            get { return enabledValue && IsAlive() && gameObjectRef.activeInHierarchy; }
         }
 
         internal virtual void OnEnabledChanged()
@@ -159,25 +139,6 @@ namespace UnityEngine
             World.coroutines.Add(coroutine);
             coroutine.Advance();
             return coroutine;
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null && routine.owner == this)
-            {
-                routine.Stop();
-            }
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in coroutines.ToArray())
-            {
-                if (c.IsRunning(routine))
-                {
-                    c.Stop();
-                }
-            }
         }
 
         public void StopAllCoroutines()

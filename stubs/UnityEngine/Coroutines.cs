@@ -1,6 +1,6 @@
-// Stand-in for the Unity engine (Coroutine, YieldInstruction, WaitForSeconds, WaitForEndOfFrame,
-// WaitUntil): a coroutine is an iterator stack resumed by the frame loop on simulated time;
-// yielding an IEnumerator runs it nested, yielding a Coroutine waits for it to finish.
+// Stand-in for the Unity engine (Coroutine, YieldInstruction, WaitForSeconds): a coroutine is an
+// iterator stack resumed by the frame loop on simulated time; yielding an IEnumerator runs it
+// nested, yielding a Coroutine waits for it to finish.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -21,46 +21,6 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
-    // Unity's custom instructions are enumerators that keep the coroutine waiting while
-    // keepWaiting is true; the coroutine runner treats them as nested routines.
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-
-        public object Current
-        {
-            get { return null; }
-        }
-
-        public bool MoveNext()
-        {
-            return keepWaiting;
-        }
-
-        public void Reset()
-        {
-        }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return !predicate(); }
-        }
-    }
-
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
@@ -76,11 +36,6 @@ namespace UnityEngine
             stack.Push(routine);
         }
 
-        internal bool IsRunning(IEnumerator routine)
-        {
-            return !finished && stack.Contains(routine);
-        }
-
         internal void Stop()
         {
             finished = true;
@@ -88,23 +43,10 @@ namespace UnityEngine
             owner.coroutines.Remove(this);
         }
 
-        internal bool WaitsForEndOfFrame
-        {
-            get { return waitingOn is WaitForEndOfFrame; }
-        }
-
         // True when the thing it waits on is done (checked by the frame loop).
-        internal bool IsReady(bool endOfFramePhase)
+        internal bool IsReady()
         {
-            if (finished)
-            {
-                return false;
-            }
-            if (waitingOn is WaitForEndOfFrame)
-            {
-                return endOfFramePhase;
-            }
-            if (endOfFramePhase || Time.frameCount <= yieldFrame)
+            if (finished || Time.frameCount <= yieldFrame)
             {
                 return false;
             }

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine (Input, LocationService, Touch, KeyCode, Application, Screen,
 // Time, Debug): the phone's device state on simulated time. The host and tests drive it through
 // the stand-in extras Input.location.SetFix/SetFailed/SetEnabledByUser, Input.SimulateBackKey,
-// Input.SimulateSwipe, Application.SetInternetReachability and Application.SetPersistentDataPath.
+// Input.SimulateSwipe and Application.SetInternetReachability.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -13,27 +13,18 @@ namespace UnityEngine
     {
         Began = 0,
         Moved = 1,
-        Stationary = 2,
-        Ended = 3,
-        Canceled = 4
+        Ended = 3
     }
 
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8,
-        Return = 13,
-        Escape = 27,
-        Space = 32
+        Escape = 27
     }
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     public enum LocationServiceStatus
@@ -51,14 +42,10 @@ namespace UnityEngine
             this.latitude = (float)latitude;
             this.longitude = (float)longitude;
             this.timestamp = timestamp;
-            altitude = 0f;
-            horizontalAccuracy = 5f;
         }
 
         public float latitude { get; private set; }
         public float longitude { get; private set; }
-        public float altitude { get; private set; }
-        public float horizontalAccuracy { get; private set; }
         public double timestamp { get; private set; }
     }
 
@@ -98,24 +85,8 @@ namespace UnityEngine
 
         public void Start()
         {
-            Start(10f, 10f);
-        }
-
-        public void Start(float desiredAccuracyInMeters)
-        {
-            Start(desiredAccuracyInMeters, 10f);
-        }
-
-        public void Start(float desiredAccuracyInMeters, float updateDistanceInMeters)
-        {
             started = true;
             failed = !enabledByUser;
-        }
-
-        public void Stop()
-        {
-            started = false;
-            failed = false;
         }
 
         // Stand-in extra: the user turns location access on or off in the phone's settings.
@@ -150,7 +121,6 @@ namespace UnityEngine
         private static Touch[] frameTouches = new Touch[0];
         private static bool backKeyPending;
         private static bool backKeyThisFrame;
-        private static Vector2 lastPointer;
 
         internal static void ResetState()
         {
@@ -159,7 +129,6 @@ namespace UnityEngine
             frameTouches = new Touch[0];
             backKeyPending = false;
             backKeyThisFrame = false;
-            lastPointer = Vector2.zero;
         }
 
         // Called by the frame loop at the start of each frame.
@@ -168,10 +137,6 @@ namespace UnityEngine
             backKeyThisFrame = backKeyPending;
             backKeyPending = false;
             frameTouches = pendingTouches.Count > 0 ? pendingTouches.Dequeue() : new Touch[0];
-            if (frameTouches.Length > 0)
-            {
-                lastPointer = frameTouches[0].position;
-            }
         }
 
         public static LocationService location
@@ -184,11 +149,6 @@ namespace UnityEngine
             get { return frameTouches.Length; }
         }
 
-        public static Touch[] touches
-        {
-            get { return (Touch[])frameTouches.Clone(); }
-        }
-
         public static Touch GetTouch(int index)
         {
             return frameTouches[index];
@@ -197,22 +157,6 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key)
         {
             return key == KeyCode.Escape && backKeyThisFrame;
-        }
-
-        public static bool GetKey(KeyCode key)
-        {
-            return GetKeyDown(key);
-        }
-
-        // Touches stand for the mouse, as on a phone.
-        public static bool GetMouseButtonDown(int button)
-        {
-            return button == 0 && frameTouches.Length > 0 && frameTouches[0].phase == TouchPhase.Began;
-        }
-
-        public static Vector3 mousePosition
-        {
-            get { return lastPointer; }
         }
 
         // Stand-in extra: the Android back key is pressed during the next frame.
@@ -226,28 +170,16 @@ namespace UnityEngine
         {
             Vector2 from = new Vector2(fromX, y);
             Vector2 to = new Vector2(toX, y);
-            pendingTouches.Enqueue(new[] { new Touch { fingerId = 0, position = from, deltaPosition = Vector2.zero, phase = TouchPhase.Began, tapCount = 1 } });
-            pendingTouches.Enqueue(new[] { new Touch { fingerId = 0, position = to, deltaPosition = to - from, phase = TouchPhase.Moved, tapCount = 1 } });
-            pendingTouches.Enqueue(new[] { new Touch { fingerId = 0, position = to, deltaPosition = Vector2.zero, phase = TouchPhase.Ended, tapCount = 1 } });
+            pendingTouches.Enqueue(new[] { new Touch { position = from, phase = TouchPhase.Began } });
+            pendingTouches.Enqueue(new[] { new Touch { position = to, phase = TouchPhase.Moved } });
+            pendingTouches.Enqueue(new[] { new Touch { position = to, phase = TouchPhase.Ended } });
         }
     }
 
     public enum NetworkReachability
     {
         NotReachable = 0,
-        ReachableViaCarrierDataNetwork = 1,
         ReachableViaLocalAreaNetwork = 2
-    }
-
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
-        IPhonePlayer = 8,
-        Android = 11,
-        LinuxPlayer = 13
     }
 
     public static class Application
@@ -277,27 +209,10 @@ namespace UnityEngine
             get { return "1.0"; }
         }
 
-        public static RuntimePlatform platform
-        {
-            get { return RuntimePlatform.Android; }
-        }
-
-        public static void Quit()
-        {
-            Debug.Log("Application.Quit()");
-        }
-
         // Stand-in extra: the phone's network connection changes.
         public static void SetInternetReachability(NetworkReachability value)
         {
             reachability = value;
-        }
-
-        // Stand-in extra: the folder that stands for the app's private storage.
-        public static void SetPersistentDataPath(string path)
-        {
-            Directory.CreateDirectory(path);
-            dataPath = path;
         }
     }
 
@@ -324,19 +239,9 @@ namespace UnityEngine
             get { return EngineLoop.FrameTime; }
         }
 
-        public static float time
-        {
-            get { return (float)World.time; }
-        }
-
         public static int frameCount
         {
             get { return World.frameCount; }
-        }
-
-        public static float realtimeSinceStartup
-        {
-            get { return (float)World.time; }
         }
 
         // Seconds since 1970 on the simulated clock (wall clock at start-up plus simulated time).
@@ -359,24 +264,9 @@ namespace UnityEngine
             Write("", string.Format(CultureInfo.InvariantCulture, format, args));
         }
 
-        public static void LogWarning(object message)
-        {
-            Write("WARNING: ", message);
-        }
-
-        public static void LogWarningFormat(string format, params object[] args)
-        {
-            Write("WARNING: ", string.Format(CultureInfo.InvariantCulture, format, args));
-        }
-
         public static void LogError(object message)
         {
             Write("ERROR: ", message);
-        }
-
-        public static void LogErrorFormat(string format, params object[] args)
-        {
-            Write("ERROR: ", string.Format(CultureInfo.InvariantCulture, format, args));
         }
 
         public static void LogException(Exception exception)

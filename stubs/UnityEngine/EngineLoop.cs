@@ -23,11 +23,6 @@ namespace UnityEngine
             ResetDevice();
         }
 
-        public static TaskScheduler Scheduler
-        {
-            get { return scheduler; }
-        }
-
         public static string ResourcesRoot { get; set; }
 
         // A fresh world: every object destroyed, time 0, new scheduler, default device state.

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.Events): UnityAction delegates and UnityEvent lists
-// of listeners, invoked in the order they were added.
+// of listeners; UnityEvent<T0> invokes them in the order they were added.
 using System;
 using System.Collections.Generic;
 
@@ -17,12 +17,6 @@ namespace UnityEngine.Events
         {
             listeners.Clear();
         }
-
-        // Stand-in extra: the runtime listeners in order (the host finds a button's handler here).
-        public IReadOnlyList<Delegate> GetRuntimeListeners()
-        {
-            return listeners.ToArray();
-        }
     }
 
     public class UnityEvent : UnityEventBase
@@ -31,19 +25,6 @@ namespace UnityEngine.Events
         {
             listeners.Add(call);
         }
-
-        public void RemoveListener(UnityAction call)
-        {
-            listeners.Remove(call);
-        }
-
-        public void Invoke()
-        {
-            foreach (Delegate listener in listeners.ToArray())
-            {
-                ((UnityAction)listener)();
-            }
-        }
     }
 
     public class UnityEvent<T0> : UnityEventBase
@@ -51,11 +32,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call)
         {
             listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            listeners.Remove(call);
         }
 
         public void Invoke(T0 arg0)

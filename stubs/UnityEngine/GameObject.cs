@@ -15,10 +15,6 @@ namespace UnityEngine
         // Set on the templates that Resources.Load hands out for prefabs.
         internal string prefabPath;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, new Type[0])
         {
         }
@@ -55,11 +51,6 @@ namespace UnityEngine
         public Transform transform
         {
             get { return transformComponent; }
-        }
-
-        public GameObject gameObject
-        {
-            get { return this; }
         }
 
         public int layer { get; set; }
@@ -119,17 +110,6 @@ namespace UnityEngine
                 }
                 Debug.LogError("Can't add component '" + componentType.Name + "' to " + name + " because it already has one.");
                 return null;
-            }
-            foreach (object attribute in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-            {
-                RequireComponent require = (RequireComponent)attribute;
-                foreach (Type required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
-                {
-                    if (required != null && GetComponent(required) == null)
-                    {
-                        AddComponent(required);
-                    }
-                }
             }
             Component component = (Component)Activator.CreateInstance(componentType, true);
             component.gameObjectRef = this;

@@ -109,8 +109,8 @@ namespace UnityEngine
                 {
                     return type != typeof(IntPtr) && type != typeof(UIntPtr);
                 }
-                if (type == typeof(Vector2) || type == typeof(Vector3) || type == typeof(Vector4) || type == typeof(Quaternion)
-                    || type == typeof(Color) || type == typeof(Color32) || type == typeof(Rect) || type == typeof(LayerMask))
+                if (type == typeof(Vector2) || type == typeof(Vector3) || type == typeof(Quaternion)
+                    || type == typeof(Color) || type == typeof(Color32) || type == typeof(Rect))
                 {
                     return true;
                 }

@@ -35,11 +35,6 @@ namespace UnityEngine
             return !isDestroyed;
         }
 
-        public int GetInstanceID()
-        {
-            return instanceId;
-        }
-
         public override string ToString()
         {
             return name + " (" + GetType().FullName + ")";
@@ -110,23 +105,7 @@ namespace UnityEngine
         {
             if (obj)
             {
-                World.ScheduleDestroy(obj, 0f);
-            }
-        }
-
-        public static void Destroy(Object obj, float t)
-        {
-            if (obj)
-            {
-                World.ScheduleDestroy(obj, t);
-            }
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            if (obj)
-            {
-                World.DestroyNow(obj);
+                World.ScheduleDestroy(obj);
             }
         }
 

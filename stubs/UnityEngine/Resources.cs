@@ -5,7 +5,6 @@
 // Load<Sprite>/Load<Texture2D> decode image files under EngineLoop.ResourcesRoot.
 using System;
 using System.Linq;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -34,7 +33,7 @@ namespace UnityEngine
                 Texture2D texture = LoadTexture(path);
                 return texture == null ? null : (T)(Object)Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
             }
-            if (type == typeof(Texture2D) || type == typeof(Texture))
+            if (type == typeof(Texture2D))
             {
                 return (T)(Object)LoadTexture(path);
             }

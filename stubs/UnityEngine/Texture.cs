@@ -1,19 +1,12 @@
-// Stand-in for the Unity engine (Texture, Texture2D, Sprite): textures hold real RGBA pixels
-// (row 0 is the bottom row, as in Unity); LoadImage decodes PNG/JPEG and EncodeToJPG/EncodeToPNG
-// encode through SkiaSharp.
+// Stand-in for the Unity engine (Texture2D, Sprite): textures hold real RGBA pixels (row 0 is the
+// bottom row, as in Unity); LoadImage decodes PNG/JPEG and EncodeToJPG encodes through SkiaSharp.
 using System;
 using System.Runtime.InteropServices;
 using SkiaSharp;
 
 namespace UnityEngine
 {
-    public class Texture : Object
-    {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
-    }
-
-    public class Texture2D : Texture
+    public class Texture2D : Object
     {
         private int w;
         private int h;
@@ -31,16 +24,14 @@ namespace UnityEngine
             pixels = new Color32[width * height];
         }
 
-        public override int width
+        public int width
         {
             get { return w; }
-            set { throw new NotSupportedException("Texture2D.width is read-only."); }
         }
 
-        public override int height
+        public int height
         {
             get { return h; }
-            set { throw new NotSupportedException("Texture2D.height is read-only."); }
         }
 
         public Color32[] GetPixels32()
@@ -57,26 +48,7 @@ namespace UnityEngine
             Array.Copy(colors, pixels, pixels.Length);
         }
 
-        public Color GetPixel(int x, int y)
-        {
-            x = Mathf.Clamp(x, 0, w - 1);
-            y = Mathf.Clamp(y, 0, h - 1);
-            return pixels[y * w + x];
-        }
-
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x >= 0 && x < w && y >= 0 && y < h)
-            {
-                pixels[y * w + x] = color;
-            }
-        }
-
         // Uploading to the GPU has nothing to do here: the pixels are already the texture.
-        public void Apply()
-        {
-        }
-
         public void Apply(bool updateMipmaps)
         {
         }
@@ -117,22 +89,7 @@ namespace UnityEngine
             return true;
         }
 
-        public byte[] EncodeToJPG()
-        {
-            return EncodeToJPG(75);
-        }
-
         public byte[] EncodeToJPG(int quality)
-        {
-            return Encode(SKEncodedImageFormat.Jpeg, Mathf.Clamp(quality, 1, 100));
-        }
-
-        public byte[] EncodeToPNG()
-        {
-            return Encode(SKEncodedImageFormat.Png, 100);
-        }
-
-        private byte[] Encode(SKEncodedImageFormat format, int quality)
         {
             SKImageInfo info = new SKImageInfo(w, h, SKColorType.Rgba8888, SKAlphaType.Unpremul);
             using (SKBitmap bitmap = new SKBitmap(info))
@@ -156,7 +113,7 @@ namespace UnityEngine
                 {
                     Marshal.Copy(bytes, row * w * 4, target + row * bitmap.RowBytes, w * 4);
                 }
-                using (SKData encoded = bitmap.Encode(format, quality))
+                using (SKData encoded = bitmap.Encode(SKEncodedImageFormat.Jpeg, Mathf.Clamp(quality, 1, 100)))
                 {
                     return encoded.ToArray();
                 }
@@ -168,14 +125,12 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
             Sprite sprite = new Sprite();
             sprite.texture = texture;
             sprite.rect = rect;
-            sprite.pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height);
             sprite.name = texture.name;
             return sprite;
         }

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (the scene): the registry of live GameObjects, behaviours and
-// coroutines that the frame loop walks, destruction (deferred and immediate) and the reflection
-// calls of the lifecycle messages (Awake, OnEnable, Start, Update, ...).
+// coroutines that the frame loop walks, deferred destruction and the reflection calls of the
+// lifecycle messages (Awake, OnEnable, Start, Update, ...).
 using System;
 using System.Linq;
 using System.Collections;
@@ -14,7 +14,7 @@ namespace UnityEngine
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        private static readonly List<KeyValuePair<Object, double>> pendingDestroys = new List<KeyValuePair<Object, double>>();
+        private static readonly List<Object> pendingDestroys = new List<Object>();
         private static int activationSuspended;
 
         internal static int frameCount;
@@ -110,37 +110,30 @@ namespace UnityEngine
             }
         }
 
-        internal static void ScheduleDestroy(Object obj, float delay)
+        internal static void ScheduleDestroy(Object obj)
         {
-            pendingDestroys.Add(new KeyValuePair<Object, double>(obj, time + delay));
+            pendingDestroys.Add(obj);
         }
 
-        // Carries out Destroy calls whose time has come (delay 0: at the end of the current task).
+        // Carries out the Destroy calls made so far (at the end of the current task).
         internal static void ProcessPendingDestroys()
         {
             if (pendingDestroys.Count == 0)
             {
                 return;
             }
-            List<KeyValuePair<Object, double>> due = new List<KeyValuePair<Object, double>>();
-            foreach (KeyValuePair<Object, double> entry in pendingDestroys)
+            List<Object> due = new List<Object>(pendingDestroys);
+            pendingDestroys.Clear();
+            foreach (Object obj in due)
             {
-                if (entry.Value <= time + 1e-6)
+                if (obj)
                 {
-                    due.Add(entry);
-                }
-            }
-            foreach (KeyValuePair<Object, double> entry in due)
-            {
-                pendingDestroys.Remove(entry);
-                if (entry.Key)
-                {
-                    DestroyNow(entry.Key);
+                    DestroyNow(obj);
                 }
             }
         }
 
-        internal static void DestroyNow(Object obj)
+        private static void DestroyNow(Object obj)
         {
             GameObject go = obj as GameObject;
             if (go != null)
@@ -260,7 +253,7 @@ namespace UnityEngine
             time = 0;
         }
 
-        // One frame: Start, Update, coroutines, LateUpdate, end-of-frame coroutines.
+        // One frame: Start, Update, coroutines, LateUpdate.
         internal static void RunFrame()
         {
             frameCount++;
@@ -282,7 +275,7 @@ namespace UnityEngine
                     Lifecycle.Call(b, "Update");
                 }
             }
-            ResumeCoroutines(false);
+            ResumeCoroutines();
             foreach (MonoBehaviour b in behaviours.ToArray())
             {
                 if (b.liveEnabled && b.startCalled && b.IsAlive())
@@ -290,11 +283,10 @@ namespace UnityEngine
                     Lifecycle.Call(b, "LateUpdate");
                 }
             }
-            ResumeCoroutines(true);
             ProcessPendingDestroys();
         }
 
-        private static void ResumeCoroutines(bool endOfFrame)
+        private static void ResumeCoroutines()
         {
             coroutines.RemoveAll(c => c.finished);
             foreach (Coroutine c in coroutines.ToArray())
@@ -304,7 +296,7 @@ namespace UnityEngine
                     c.Stop();
                     continue;
                 }
-                if (c.IsReady(endOfFrame))
+                if (c.IsReady())
                 {
                     c.Advance();
                 }

@@ -17,15 +17,13 @@ namespace Facebook.Unity
 
     public enum HttpMethod
     {
-        GET,
-        POST,
-        DELETE
+        GET
     }
 
     public static class FB
     {
         private const string StandInUserId = "10000001";
-        private const string DefaultEmail = "standin@example.com";
+        private const string Email = "standin@example.com";
 
         private static readonly Dictionary<string, string> issuedTokens = new Dictionary<string, string>();
 
@@ -42,9 +40,6 @@ namespace Facebook.Unity
 
         // Stand-in control: the user cancels the next login dialog.
         public static bool CancelNextLogin { get; set; }
-
-        // Stand-in control: the account's email address; null when the user withholds it.
-        public static string StandInEmail { get; set; } = DefaultEmail;
 
         public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
         {
@@ -71,28 +66,24 @@ namespace Facebook.Unity
             List<string> granted = permissions == null ? new List<string>() : new List<string>(permissions);
             Later(() =>
             {
-                LoginResult result;
+                Dictionary<string, object> answer = new Dictionary<string, object>();
                 if (cancelled)
                 {
-                    Dictionary<string, object> answer = new Dictionary<string, object>();
                     answer["cancelled"] = true;
-                    result = new LoginResult(answer, null, true, null);
                 }
                 else
                 {
                     AccessToken token = new AccessToken("standin-fb-token-" + StandInUserId, StandInUserId, DateTime.UtcNow.AddDays(60), granted);
                     issuedTokens[token.TokenString] = token.UserId;
                     AccessToken.CurrentAccessToken = token;
-                    Dictionary<string, object> answer = new Dictionary<string, object>();
                     answer["access_token"] = token.TokenString;
                     answer["user_id"] = token.UserId;
                     answer["expiration_timestamp"] = new DateTimeOffset(token.ExpirationTime).ToUnixTimeSeconds().ToString();
                     answer["permissions"] = string.Join(",", granted);
-                    result = new LoginResult(answer, null, false, token);
                 }
                 if (callback != null)
                 {
-                    callback(result);
+                    callback(new FacebookResult(answer));
                 }
             });
         }
@@ -101,7 +92,7 @@ namespace Facebook.Unity
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
         {
             CheckInitialized();
-            GraphResult result = Graph(query, method);
+            FacebookResult result = Graph(query, method);
             Later(() =>
             {
                 if (callback != null)
@@ -111,18 +102,12 @@ namespace Facebook.Unity
             });
         }
 
-        public static void LogOut()
-        {
-            AccessToken.CurrentAccessToken = null;
-        }
-
-        // Stand-in control: not initialized, logged out, default email, no cancel pending.
+        // Stand-in control: not initialized, logged out, no cancel pending.
         public static void Reset()
         {
             IsInitialized = false;
             AccessToken.CurrentAccessToken = null;
             CancelNextLogin = false;
-            StandInEmail = DefaultEmail;
             issuedTokens.Clear();
         }
 
@@ -133,7 +118,7 @@ namespace Facebook.Unity
             return token != null && issuedTokens.TryGetValue(token, out userId) ? userId : null;
         }
 
-        private static GraphResult Graph(string query, HttpMethod method)
+        private static FacebookResult Graph(string query, HttpMethod method)
         {
             string path = query ?? "";
             List<string> fields = new List<string>();
@@ -162,14 +147,14 @@ namespace Facebook.Unity
             }
             Dictionary<string, object> answer = new Dictionary<string, object>();
             answer["id"] = token.UserId;
-            if (fields.Contains("email") && StandInEmail != null)
+            if (fields.Contains("email"))
             {
-                answer["email"] = StandInEmail;
+                answer["email"] = Email;
             }
-            return new GraphResult(answer, null);
+            return new FacebookResult(answer);
         }
 
-        private static GraphResult GraphError(string message, int code)
+        private static FacebookResult GraphError(string message, int code)
         {
             Dictionary<string, object> error = new Dictionary<string, object>();
             error["message"] = message;
@@ -177,7 +162,7 @@ namespace Facebook.Unity
             error["code"] = code;
             Dictionary<string, object> answer = new Dictionary<string, object>();
             answer["error"] = error;
-            return new GraphResult(answer, message);
+            return new FacebookResult(answer);
         }
 
         private static void CheckInitialized()

@@ -9,28 +9,11 @@ namespace Firebase
     public enum DependencyStatus
     {
         Available,
-        UnavailableDisabled,
-        UnavailableInvalid,
-        UnavilableMissing,
-        UnavailablePermission,
-        UnavailableUpdating,
-        UnavailableUpdaterequired,
-        UnavailableOther
+        UnavailableOther = 7
     }
 
-    public sealed class FirebaseApp
+    public static class FirebaseApp
     {
-        private static readonly FirebaseApp defaultInstance = new FirebaseApp();
-
-        private FirebaseApp()
-        {
-        }
-
-        public static FirebaseApp DefaultInstance
-        {
-            get { return defaultInstance; }
-        }
-
         public static DependencyStatus CheckDependencies()
         {
             return DependencyStatus.Available;
@@ -44,13 +27,10 @@ namespace Firebase
 
     public class FirebaseException : Exception
     {
-        public FirebaseException(int errorCode, string message)
+        public FirebaseException(string message)
             : base(message)
         {
-            ErrorCode = errorCode;
         }
-
-        public int ErrorCode { get; }
     }
 
     // Queues work on the scheduler of the caller (the engine's single thread), as the SDK

@@ -9,19 +9,6 @@ using System.Threading.Tasks;
 
 namespace Firebase.Auth
 {
-    // The SDK's error codes (FirebaseException.ErrorCode) used here.
-    public enum AuthError
-    {
-        InvalidCredential = 4,
-        EmailAlreadyInUse = 8,
-        InvalidEmail = 11,
-        WrongPassword = 12,
-        UserNotFound = 14,
-        WeakPassword = 23,
-        MissingEmail = 37,
-        MissingPassword = 38
-    }
-
     public sealed class FirebaseAuth
     {
         private const string IdChars = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789";
@@ -72,9 +59,9 @@ namespace Firebase.Auth
             }
             if (emailAccounts.ContainsKey(email))
             {
-                return Fail(AuthError.EmailAlreadyInUse, "The email address is already in use by another account.");
+                return Fail("The email address is already in use by another account.");
             }
-            ProviderUserInfo provider = new ProviderUserInfo("password", email, email);
+            ProviderUserInfo provider = new ProviderUserInfo("password");
             FirebaseUser user = new FirebaseUser(this, NewUserId(), email, provider, false, password);
             emailAccounts[email] = user;
             SetCurrentUser(user);
@@ -85,19 +72,19 @@ namespace Firebase.Auth
         {
             if (credential == null)
             {
-                return Fail(AuthError.InvalidCredential, "The credential is missing.");
+                return Fail("The credential is missing.");
             }
             FirebaseUser user;
             if (credential.Provider == "facebook.com")
             {
                 if (string.IsNullOrEmpty(credential.Token))
                 {
-                    return Fail(AuthError.InvalidCredential, "The Facebook access token is missing or malformed.");
+                    return Fail("The Facebook access token is missing or malformed.");
                 }
                 string facebookUserId = Facebook.Unity.FB.UserIdForToken(credential.Token) ?? credential.Token;
                 if (!facebookAccounts.TryGetValue(facebookUserId, out user))
                 {
-                    ProviderUserInfo provider = new ProviderUserInfo("facebook.com", facebookUserId, null);
+                    ProviderUserInfo provider = new ProviderUserInfo("facebook.com");
                     user = new FirebaseUser(this, NewUserId(), null, provider, true, null);
                     facebookAccounts[facebookUserId] = user;
                 }
@@ -111,20 +98,15 @@ namespace Firebase.Auth
                 }
                 if (!emailAccounts.TryGetValue(credential.Email, out user))
                 {
-                    return Fail(AuthError.UserNotFound, "There is no user record corresponding to this email address.");
+                    return Fail("There is no user record corresponding to this email address.");
                 }
                 if (credential.Password != user.Password)
                 {
-                    return Fail(AuthError.WrongPassword, "The password is invalid.");
+                    return Fail("The password is invalid.");
                 }
             }
             SetCurrentUser(user);
             return Task.FromResult(user);
-        }
-
-        public void SignOut()
-        {
-            SetCurrentUser(null);
         }
 
         // Stand-in control: the user clicked the link in the verification mail sent to email.
@@ -183,26 +165,26 @@ namespace Firebase.Auth
         {
             if (string.IsNullOrEmpty(email))
             {
-                return new FirebaseException((int)AuthError.MissingEmail, "An email address must be provided.");
+                return new FirebaseException("An email address must be provided.");
             }
             int at = email.IndexOf('@');
             bool valid = at > 0 && at == email.LastIndexOf('@') && email.IndexOf(' ') < 0
                 && email.IndexOf('.', at) > at + 1 && !email.EndsWith(".", StringComparison.Ordinal);
-            return valid ? null : new FirebaseException((int)AuthError.InvalidEmail, "The email address is badly formatted.");
+            return valid ? null : new FirebaseException("The email address is badly formatted.");
         }
 
         private static Exception CheckPassword(string password)
         {
             if (string.IsNullOrEmpty(password))
             {
-                return new FirebaseException((int)AuthError.MissingPassword, "A password must be provided.");
+                return new FirebaseException("A password must be provided.");
             }
-            return password.Length < 6 ? new FirebaseException((int)AuthError.WeakPassword, "The password must be 6 characters long or more.") : null;
+            return password.Length < 6 ? new FirebaseException("The password must be 6 characters long or more.") : null;
         }
 
-        private static Task<FirebaseUser> Fail(AuthError error, string message)
+        private static Task<FirebaseUser> Fail(string message)
         {
-            return Task.FromException<FirebaseUser>(new FirebaseException((int)error, message));
+            return Task.FromException<FirebaseUser>(new FirebaseException(message));
         }
     }
 }

@@ -8,13 +8,10 @@ namespace Firebase.Auth
 {
     public interface IUserInfo
     {
-        string DisplayName { get; }
-        string Email { get; }
         string ProviderId { get; }
-        string UserId { get; }
     }
 
-    public sealed class FirebaseUser : IUserInfo
+    public sealed class FirebaseUser
     {
         private readonly FirebaseAuth auth;
         private readonly List<IUserInfo> providerData = new List<IUserInfo>();
@@ -38,11 +35,6 @@ namespace Firebase.Auth
             get { return ""; }
         }
 
-        public string ProviderId
-        {
-            get { return "firebase"; }
-        }
-
         public IEnumerable<IUserInfo> ProviderData
         {
             get { return providerData.AsReadOnly(); }
@@ -54,7 +46,7 @@ namespace Firebase.Auth
         {
             if (string.IsNullOrEmpty(Email))
             {
-                return Task.FromException(new FirebaseException((int)AuthError.InvalidEmail, "The account has no email address."));
+                return Task.FromException(new FirebaseException("The account has no email address."));
             }
             auth.SentVerificationEmails.Add(Email);
             return Task.CompletedTask;
@@ -63,20 +55,11 @@ namespace Firebase.Auth
 
     internal sealed class ProviderUserInfo : IUserInfo
     {
-        public ProviderUserInfo(string providerId, string userId, string email)
+        public ProviderUserInfo(string providerId)
         {
             ProviderId = providerId;
-            UserId = userId;
-            Email = email;
         }
 
-        public string DisplayName
-        {
-            get { return ""; }
-        }
-
-        public string Email { get; }
         public string ProviderId { get; }
-        public string UserId { get; }
     }
 }

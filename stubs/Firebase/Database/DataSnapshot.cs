@@ -62,11 +62,6 @@ namespace Firebase.Database
             return new DataSnapshot(child, DataTree.Get(node, DataTree.SplitPath(path)));
         }
 
-        public bool HasChild(string path)
-        {
-            return Child(path).Exists;
-        }
-
         public string GetRawJsonValue()
         {
             return DataTree.ToJson(node);

@@ -6,16 +6,12 @@ using System.Collections.ObjectModel;
 
 namespace Firebase.Database
 {
+    // The in-memory database never fails, so DatabaseError is always null.
     public sealed class ValueChangedEventArgs : EventArgs
     {
         public ValueChangedEventArgs(DataSnapshot snapshot)
         {
             Snapshot = snapshot;
-        }
-
-        public ValueChangedEventArgs(DatabaseError error)
-        {
-            DatabaseError = error;
         }
 
         public DataSnapshot Snapshot { get; }
@@ -24,34 +20,18 @@ namespace Firebase.Database
 
     public sealed class ChildChangedEventArgs : EventArgs
     {
-        public ChildChangedEventArgs(DataSnapshot snapshot, string previousChildName)
+        public ChildChangedEventArgs(DataSnapshot snapshot)
         {
             Snapshot = snapshot;
-            PreviousChildName = previousChildName;
-        }
-
-        public ChildChangedEventArgs(DatabaseError error)
-        {
-            DatabaseError = error;
         }
 
         public DataSnapshot Snapshot { get; }
-        public string PreviousChildName { get; }
         public DatabaseError DatabaseError { get; }
     }
 
     public sealed class DatabaseError
     {
-        public DatabaseError(int code, string message, string details)
-        {
-            Code = code;
-            Message = message;
-            Details = details;
-        }
-
-        public int Code { get; }
         public string Message { get; }
-        public string Details { get; }
     }
 
     public class DatabaseException : Exception

@@ -2,7 +2,6 @@
 // the in-memory tree and the writes to it. Writes happen at once; the returned Tasks are already
 // completed and the listeners' events are queued.
 using System;
-using System.Collections.Generic;
 using System.Threading.Tasks;
 
 namespace Firebase.Database
@@ -19,25 +18,6 @@ namespace Firebase.Database
             get { return Path.Length == 0 ? null : Path[Path.Length - 1]; }
         }
 
-        public DatabaseReference Parent
-        {
-            get
-            {
-                if (Path.Length == 0)
-                {
-                    return null;
-                }
-                string[] parent = new string[Path.Length - 1];
-                Array.Copy(Path, parent, parent.Length);
-                return new DatabaseReference(Database, parent);
-            }
-        }
-
-        public DatabaseReference Root
-        {
-            get { return new DatabaseReference(Database, new string[0]); }
-        }
-
         public DatabaseReference Child(string pathString)
         {
             string[] relative = DataTree.SplitPath(pathString);
@@ -45,11 +25,6 @@ namespace Firebase.Database
             Path.CopyTo(path, 0);
             relative.CopyTo(path, Path.Length);
             return new DatabaseReference(Database, path);
-        }
-
-        public DatabaseReference Push()
-        {
-            return Child(Database.NewPushKey());
         }
 
         public Task SetValueAsync(object value)
@@ -70,22 +45,10 @@ namespace Firebase.Database
             return Task.CompletedTask;
         }
 
-        public Task UpdateChildrenAsync(IDictionary<string, object> update)
-        {
-            long now = FirebaseDatabase.Now();
-            List<KeyValuePair<string[], object>> writes = new List<KeyValuePair<string[], object>>();
-            foreach (KeyValuePair<string, object> entry in update)
-            {
-                writes.Add(new KeyValuePair<string[], object>(Child(entry.Key).Path, DataTree.Normalise(entry.Value, now)));
-            }
-            Database.Write(writes);
-            return Task.CompletedTask;
-        }
-
         // Runs the handler once on the current value; on Success the new value is written.
         public Task<DataSnapshot> RunTransaction(Func<MutableData, TransactionResult> transaction)
         {
-            MutableData data = new MutableData(Key, Database.Read(Path));
+            MutableData data = new MutableData(Database.Read(Path));
             TransactionResult result;
             try
             {
@@ -95,7 +58,7 @@ namespace Firebase.Database
             {
                 return Task.FromException<DataSnapshot>(e);
             }
-            if (result == null || !result.IsSuccess)
+            if (result == null || result.Data == null)
             {
                 return Task.FromException<DataSnapshot>(new DatabaseException("The transaction was aborted by the user."));
             }

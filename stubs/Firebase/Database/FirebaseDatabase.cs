@@ -9,17 +9,12 @@ namespace Firebase.Database
 {
     public sealed class FirebaseDatabase
     {
-        private const string PushChars = "-0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ_abcdefghijklmnopqrstuvwxyz";
-
         // Stand-in control: the JSON file the tree starts from (missing file: empty tree).
         public static string DataFilePath => Path.Combine(UnityEngine.EngineLoop.ResourcesRoot, "database.json");
 
         private static FirebaseDatabase defaultInstance;
 
         private readonly List<Listener> listeners = new List<Listener>();
-        private readonly Random random = new Random();
-        private readonly int[] lastPushRandom = new int[12];
-        private long lastPushTime = -1;
         private object root;
 
         private FirebaseDatabase(object root)
@@ -60,12 +55,6 @@ namespace Firebase.Database
             defaultInstance = new FirebaseDatabase(data);
         }
 
-        // Stand-in control: the whole tree as JSON text.
-        public string DumpJson()
-        {
-            return root == null ? "{}" : DataTree.ToJson(root);
-        }
-
         internal static long Now()
         {
             return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
@@ -76,15 +65,11 @@ namespace Firebase.Database
             return DataTree.Get(root, path);
         }
 
-        // Applies (path, normalised node) writes in order, then queues the events they cause.
-        internal void Write(List<KeyValuePair<string[], object>> writes)
+        // Places a normalised node (null to remove) at path, then queues the events it causes.
+        internal void Write(string[] path, object node)
         {
             object before = root;
-            object after = root;
-            foreach (KeyValuePair<string[], object> write in writes)
-            {
-                after = DataTree.Set(after, write.Key, 0, write.Value);
-            }
+            object after = DataTree.Set(root, path, 0, node);
             root = after;
             Listener[] current = listeners.ToArray();
             foreach (Listener listener in current)
@@ -104,13 +89,6 @@ namespace Firebase.Database
             }
         }
 
-        internal void Write(string[] path, object node)
-        {
-            List<KeyValuePair<string[], object>> writes = new List<KeyValuePair<string[], object>>();
-            writes.Add(new KeyValuePair<string[], object>(path, node));
-            Write(writes);
-        }
-
         internal void AddListener(Query query, ListenerKind kind, Delegate handler)
         {
             if (handler == null)
@@ -126,11 +104,9 @@ namespace Firebase.Database
             }
             else if (kind == ListenerKind.ChildAdded)
             {
-                string previous = null;
                 foreach (KeyValuePair<string, object> child in DataTree.Children(node))
                 {
-                    QueueChild(listener, child.Key, child.Value, previous);
-                    previous = child.Key;
+                    QueueChild(listener, child.Key, child.Value);
                 }
             }
         }
@@ -172,12 +148,11 @@ namespace Firebase.Database
                 {
                     if (!nowKeys.Contains(child.Key))
                     {
-                        QueueChild(listener, child.Key, child.Value, null);
+                        QueueChild(listener, child.Key, child.Value);
                     }
                 }
                 return;
             }
-            string previous = null;
             foreach (KeyValuePair<string, object> child in now)
             {
                 object oldValue;
@@ -186,9 +161,8 @@ namespace Firebase.Database
                 bool changed = listener.Kind == ListenerKind.ChildChanged && existed && !DataTree.Same(oldValue, child.Value);
                 if (added || changed)
                 {
-                    QueueChild(listener, child.Key, child.Value, previous);
+                    QueueChild(listener, child.Key, child.Value);
                 }
-                previous = child.Key;
             }
         }
 
@@ -205,7 +179,7 @@ namespace Firebase.Database
             });
         }
 
-        private void QueueChild(Listener listener, string key, object node, string previousChildName)
+        private void QueueChild(Listener listener, string key, object node)
         {
             string[] path = new string[listener.Path.Length + 1];
             listener.Path.CopyTo(path, 0);
@@ -216,46 +190,9 @@ namespace Firebase.Database
             {
                 if (listener.Active)
                 {
-                    handler(listener.Sender, new ChildChangedEventArgs(snapshot, previousChildName));
+                    handler(listener.Sender, new ChildChangedEventArgs(snapshot));
                 }
             });
-        }
-
-        // A 20-character key: 8 characters of time, then 12 random ones (counted up within the
-        // same millisecond), so keys sort in the order they were made.
-        internal string NewPushKey()
-        {
-            long time = Now();
-            bool sameTime = time == lastPushTime;
-            lastPushTime = time;
-            char[] key = new char[20];
-            for (int i = 7; i >= 0; i--)
-            {
-                key[i] = PushChars[(int)(time % 64)];
-                time /= 64;
-            }
-            if (!sameTime)
-            {
-                for (int i = 0; i < 12; i++)
-                {
-                    lastPushRandom[i] = random.Next(64);
-                }
-            }
-            else
-            {
-                int i = 11;
-                while (i > 0 && lastPushRandom[i] == 63)
-                {
-                    lastPushRandom[i] = 0;
-                    i--;
-                }
-                lastPushRandom[i]++;
-            }
-            for (int i = 0; i < 12; i++)
-            {
-                key[8 + i] = PushChars[lastPushRandom[i]];
-            }
-            return new string(key);
         }
 
         internal enum ListenerKind

@@ -136,14 +136,11 @@ namespace Firebase.Messaging
         internal FirebaseMessage(FirebaseNotification notification)
         {
             Notification = notification;
-            Data = new Dictionary<string, string>();
         }
 
         // Null for a notification push, as from the service.
         public byte[] RawData { get; }
         public FirebaseNotification Notification { get; }
-        public IDictionary<string, string> Data { get; }
-        public string From { get; }
     }
 
     public sealed class FirebaseNotification

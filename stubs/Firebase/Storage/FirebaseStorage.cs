@@ -83,10 +83,10 @@ namespace Firebase.Storage
             }
             if (path.Length == 0)
             {
-                return Task.FromException<StorageMetadata>(new StorageException(StorageException.ErrorUnknown, "Cannot upload to the root reference."));
+                return Task.FromException<StorageMetadata>(new StorageException("Cannot upload to the root reference."));
             }
             storage.Files[path] = (byte[])bytes.Clone();
-            return Task.FromResult(new StorageMetadata(Path, bytes.Length));
+            return Task.FromResult(new StorageMetadata());
         }
 
         public Task<byte[]> GetBytesAsync(long maxDownloadSizeBytes)
@@ -94,12 +94,12 @@ namespace Firebase.Storage
             byte[] bytes;
             if (!storage.Files.TryGetValue(path, out bytes))
             {
-                return Task.FromException<byte[]>(new StorageException(StorageException.ErrorObjectNotFound, "Object does not exist at location " + Path + "."));
+                return Task.FromException<byte[]>(new StorageException("Object does not exist at location " + Path + "."));
             }
             if (bytes.Length > maxDownloadSizeBytes)
             {
-                return Task.FromException<byte[]>(new StorageException(StorageException.ErrorUnknown,
-                    "The maximum allowed size (" + maxDownloadSizeBytes + " bytes) was exceeded: the object is " + bytes.Length + " bytes."));
+                return Task.FromException<byte[]>(new StorageException("The maximum allowed size (" + maxDownloadSizeBytes
+                    + " bytes) was exceeded: the object is " + bytes.Length + " bytes."));
             }
             return Task.FromResult((byte[])bytes.Clone());
         }
@@ -112,27 +112,13 @@ namespace Firebase.Storage
 
     public sealed class StorageMetadata
     {
-        internal StorageMetadata(string path, long sizeBytes)
-        {
-            Path = path;
-            SizeBytes = sizeBytes;
-        }
-
-        public string Path { get; }
-        public long SizeBytes { get; }
     }
 
     public sealed class StorageException : Exception
     {
-        public const int ErrorUnknown = -13000;
-        public const int ErrorObjectNotFound = -13010;
-
-        internal StorageException(int errorCode, string message)
+        internal StorageException(string message)
             : base(message)
         {
-            ErrorCode = errorCode;
         }
-
-        public int ErrorCode { get; }
     }
 }
