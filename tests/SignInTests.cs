@@ -75,9 +75,7 @@ namespace chat.tests
         [Fact]
         public void ProfileIsWrittenThenConsentSharesTheLocationOnTheMap()
         {
-            var app = new HostSession();
-            app.Execute("tap TutorialController.Next");
-            app.Execute("tap WelcomeSignUpController.SignUpWithFacebook");
+            var app = Steps.SignInWithFacebook();
             app.Execute("tap CreateUserProfileController.CreateProfile");
             Assert.Contains("Please choose a display name.", app.Execute("screen"));
             app.Execute("type CreateUserProfileController.displayNameField Ada");
@@ -114,8 +112,7 @@ namespace chat.tests
         {
             var app = new HostSession();
             app.Execute("db config/minimumVersion \"9.0\"");
-            app.Execute("tap TutorialController.Next");
-            app.Execute("tap WelcomeSignUpController.SignUpWithFacebook");
+            Steps.SignInWithFacebook(app);
             string screen = app.Execute("screen");
             Assert.Contains("[VersionCheckerController]", screen);
             Assert.Contains("Please update the app to version 9.0", screen);
@@ -154,9 +151,7 @@ namespace chat.tests
         [Fact]
         public void PushArrivingWhileOpenIsShownForAFewSeconds()
         {
-            var app = new HostSession();
-            app.Execute("tap TutorialController.Next");
-            app.Execute("tap WelcomeSignUpController.SignUpWithFacebook");
+            var app = Steps.SignInWithFacebook();
             app.Execute("push New reply|Bob: see you there");
             Assert.Contains("Notification: \"New reply\\nBob: see you there\"", app.Execute("screen"));
             app.Execute("wait 5");

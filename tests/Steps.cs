@@ -27,11 +27,17 @@ namespace chat.tests
         /// <summary>
         /// Signs in with Facebook, creates the profile and shares the location: the map.
         /// </summary>
-        public static HostSession OnMap(string name = "Ada", HostSession app = null)
+        public static HostSession SignInWithFacebook(HostSession app = null)
         {
             app = app ?? new HostSession();
             app.Execute("tap TutorialController.Next");
             app.Execute("tap WelcomeSignUpController.SignUpWithFacebook");
+            return app;
+        }
+
+        public static HostSession OnMap(string name = "Ada", HostSession app = null)
+        {
+            app = SignInWithFacebook(app);
             Fix(app, Lat, Lon);
             app.Execute("type CreateUserProfileController.displayNameField " + name);
             app.Execute("tap CreateUserProfileController.CreateProfile");
