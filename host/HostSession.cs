@@ -23,6 +23,8 @@ namespace chat.host
     public class HostSession
     {
         private const float settleSeconds = 0.5f;
+        // "push /topics/NAME title|body" sends the push to a topic instead of to this device.
+        private const string topicPrefix = "/topics/";
 
         /// <summary>
         /// beforeStart sets up the device (its location service, say) before the scene loads.
@@ -82,8 +84,17 @@ namespace chat.host
                     Submit(arg);
                     break;
                 case "gps":
+                    if (arg.Equals("fail"))
+                    {
+                        Input.location.SetFailed();
+                        break;
+                    }
                     string[] latLon = arg.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
                     Input.location.SetFix(ParseDouble(latLon[0]), ParseDouble(latLon[1]));
+                    break;
+                case "facebook":
+                    // The user will cancel the login dialog that the next Facebook sign-in opens.
+                    FB.CancelNextLogin = arg.Equals("cancel");
                     break;
                 case "zoom":
                     ChatManagers.Instance.cameraAndMapManager.chatCamera.Zoom(ParseFloat(arg));
@@ -100,7 +111,14 @@ namespace chat.host
                     break;
                 case "push":
                     string[] message = arg.Split(new[] { '|' }, 2);
-                    FirebaseMessaging.DeliverMessage(message[0], message.Length > 1 ? message[1] : string.Empty);
+                    string topic = null;
+                    if (message[0].StartsWith(topicPrefix))
+                    {
+                        string[] topicAndTitle = message[0].Substring(topicPrefix.Length).Split(new[] { ' ' }, 2);
+                        topic = topicAndTitle[0];
+                        message[0] = topicAndTitle.Length > 1 ? topicAndTitle[1] : string.Empty;
+                    }
+                    FirebaseMessaging.DeliverMessage(message[0], message.Length > 1 ? message[1] : string.Empty, topic);
                     break;
                 case "net":
                     Application.SetInternetReachability(arg.Equals("off") ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork);

@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 
 namespace chat.host
 {
@@ -12,8 +13,9 @@ namespace chat.host
         {
             bool simulation = Array.IndexOf(args, "--simulation") >= 0;
             bool offline = Array.IndexOf(args, "--offline") >= 0;
-            HostSession session = new HostSession(simulation, offline);
-            Console.WriteLine("> started; commands: tap, type, submit, gps, zoom, back, swipe, verify, push, net, db, wait, screen, quit");
+            bool locationOff = Array.IndexOf(args, "--location-off") >= 0;
+            HostSession session = new HostSession(simulation, offline, locationOff ? () => Input.location.SetEnabledByUser(false) : (Action)null);
+            Console.WriteLine("> started; commands: tap, type, submit, gps, facebook, zoom, back, swipe, verify, push, net, db, wait, screen, quit");
             string line;
             while ((line = Console.ReadLine()) != null)
             {

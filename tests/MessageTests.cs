@@ -1,8 +1,12 @@
+using System;
 using System.Globalization;
 using System.Linq;
+using chat.entity;
 using chat.host;
+using chat.manager;
 using com.draconianmarshmallows.geofire.core;
 using Firebase.Messaging;
+using UnityEngine;
 using Xunit;
 
 namespace chat.tests
@@ -49,6 +53,44 @@ namespace chat.tests
             Assert.DoesNotContain(Cell(8) + " at", screen);
             app.Execute("zoom 11");
             Assert.DoesNotContain(" new)", app.Execute("screen"));
+        }
+
+        [Fact]
+        public void AShownPinTakesItsMessagesCellBeforeAnAvatarAndCarriesItsCellColour()
+        {
+            var app = Steps.OnMap();
+            app.Execute("zoom 18");
+            Steps.Run(app, Steps.User("eli", "Eli", MessageLat, Steps.Lon) + "\n" + Message("m1", "hi"));
+            Vector3 point = Vector3.zero;
+            Color color = Color.white;
+            EngineLoop.Run(() =>
+            {
+                point = ChatManagers.Instance.GetWorldPositionV3(new GPSPoint(MessageLat, Steps.Lon));
+                color = ChatManagers.Instance.pinAndPhotoManager.geohashTree.GetPinColor(Cell(8));
+            });
+            string at = string.Format(CultureInfo.InvariantCulture, " at ({0:F1}, {1:F1}): ", Math.Round(point.x, 1), Math.Round(point.z, 1));
+            string screen = app.Execute("screen");
+            Assert.Contains(Cell(8) + at + "\"1 (1 new)\" #" + ColorUtility.ToHtmlStringRGB(color).ToLowerInvariant(), screen);
+            Assert.Contains("eli at (", screen);
+            Assert.DoesNotContain("eli" + at, screen);
+
+            // The hidden layers' pins take no cell when the next message joins them.
+            app.Execute(Message("m2", "hi again"));
+            Assert.Contains(Cell(8) + at + "\"2 (2 new)\"", app.Execute("screen"));
+        }
+
+        [Fact]
+        public void PushTopicsFollowTheUserIntoAnotherCellAndARecordWithoutTopicsReadsBackAsNone()
+        {
+            var app = Steps.OnMap();
+            app.Execute("tap TopicFilterController.SubscribeToTopic food");
+            Steps.Fix(app, Steps.Lat + 0.05, Steps.Lon);
+            Assert.Equal(9, FirebaseMessaging.SubscribedTopics.Count);
+            Assert.Contains("test" + Cell(6, Steps.Lat + 0.05) + "food", FirebaseMessaging.SubscribedTopics);
+
+            app.Execute("db sub_topics/" + Steps.Me() + " {\"geohash\":\"" + Cell(6, Steps.Lat + 0.05) + "\"}");
+            app.Execute("tap GeoFireManager.GetSubscriptions");
+            Assert.Contains("following: none", app.Execute("screen"));
         }
 
         [Fact]
@@ -107,7 +149,7 @@ namespace chat.tests
             Assert.Contains("writing to <b><color=\\\"blue\\\">#food</color></b>", app.Execute("screen"));
             app.Execute("submit MessageThreadController.inputTextField");
             string screen = app.Execute("screen");
-            Assert.Contains("item0: \"Ada: <color=#0000ffff>#Food</color> hello", screen);
+            Assert.Matches("item0: \"" + Steps.Named("Ada") + ": <color=#0000ffff>#Food</color> hello", screen);
             Assert.DoesNotContain("writing to", screen);
             string messages = Steps.Db("geo_messages");
             Assert.Contains("\"body\":\"#Food hello\"", messages);
@@ -140,9 +182,9 @@ namespace chat.tests
             app.Execute("tap PinController.ShowThread " + Cell(8));
             app.Execute(Message("m2", "anyone here?", MessageLat + 0.000001));
             string screen = app.Execute("screen");
-            Assert.Contains("item0: \"Bob: anyone here?", screen);
+            Assert.Matches("item0: \"" + Steps.Named("Bob") + ": anyone here\\?", screen);
             Assert.Contains("bob at", screen);
-            Assert.Contains("\"Bob\", \"anyone here?\"", screen);
+            Assert.Contains("\"Bob\" #ffffff, \"anyone here?\" #ffffff", screen);
         }
     }
 }

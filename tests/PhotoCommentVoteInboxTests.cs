@@ -1,5 +1,6 @@
 using System.IO;
 using chat.host;
+using chat.manager;
 using chat.utils;
 using com.draconianmarshmallows.geofire.core;
 using Firebase.Storage;
@@ -65,6 +66,30 @@ namespace chat.tests
         }
 
         [Fact]
+        public void ACameraSizedPhotoIsPostedSmallEnoughToBeDownloadedAgain()
+        {
+            var random = new System.Random(1);
+            var noise = new Color32[1200 * 900];
+            for (int i = 0; i < noise.Length; i++)
+            {
+                noise[i] = new Color32((byte)random.Next(256), (byte)random.Next(256), (byte)random.Next(256), 255);
+            }
+            var camera = new Texture2D(1200, 900);
+            camera.SetPixels32(noise);
+            string file = Path.Combine(Path.GetTempPath(), "camera-" + System.Guid.NewGuid() + ".jpg");
+            File.WriteAllBytes(file, camera.EncodeToJPG(100));
+
+            var app = Steps.OnMap();
+            app.Execute("tap UIManager.ShowPostPhotoPanel " + file);
+            app.Execute("tap PostPhotoController.PostPhoto");
+            string id = Steps.Db("geo_photos").Substring(2, 36);
+            File.Delete(Path.Combine(Application.persistentDataPath, ChatConstants.GetPhotoStorageDir(), id));
+            EngineLoop.Run(() => ChatManagers.Instance.cloudStorageManager.DownloadImageFile(id));
+            app.Execute("wait 1");
+            Assert.True(PhotoUtils.DoesPhotoExistLocally(id));
+        }
+
+        [Fact]
         public void AnotherDevicesPhotoIsDownloadedIntoTheOpenThread()
         {
             var app = ThreadWith(Entry("geo_messages", "m1", "hi"));
@@ -73,7 +98,7 @@ namespace chat.tests
             app.Execute(Entry("geo_photos", "p1", "look"));
             Assert.True(PhotoUtils.DoesPhotoExistLocally("p1"));
             string screen = app.Execute("screen");
-            Assert.Contains("item0: \"Bob: look", screen);
+            Assert.Matches("item0: \"" + Steps.Named("Bob") + ": look", screen);
             Assert.Contains("image photo 64x48", screen);
         }
 
@@ -88,9 +113,24 @@ namespace chat.tests
             app.Execute("type MessageOSA.commentInputField count me in");
             app.Execute("submit MessageOSA.commentInputField");
             string screen = app.Execute("screen");
-            Assert.Matches("3 comments\\\\n  Bob: first reply\\\\n  Bob: [^a-z]{4} happens\\\\n  Ada: count me in", screen);
+            Assert.Matches(string.Format("3 comments\\\\n  {0}: first reply\\\\n  {0}: [^a-z]{{4}} happens\\\\n  {1}: count me in", Steps.Named("Bob"), Steps.Named("Ada")), screen);
             Assert.Contains("\"body\":\"count me in\"", Steps.Db("comments/m1"));
             Assert.Contains("\"userId\":\"" + Steps.Me() + "\"", Steps.Db("comments/m1"));
+        }
+
+        [Fact]
+        public void PhotoThreadFollowsVotesAndLiveCommentsListedOldestFirstWithColouredNames()
+        {
+            const string place = ",\"location\":{\"latitude\":42.27,\"longitude\":-71.8}}";
+            var app = ThreadWith(Entry("geo_photos", "p1", "look"), "db votes/p1 {\"bob\":1,\"carl\":1}", "db users/carl {\"displayName\":\"Carl\"}",
+                "db comments/p1/zz {\"body\":\"nice\",\"userId\":\"bob\",\"created\":5" + place,
+                "db comments/p1/aa {\"body\":\"later\",\"userId\":\"carl\",\"created\":6" + place);
+            app.Execute("tap MessageThreadController.ShowPhotoMessagesPanel");
+            app.Execute("tap MessageOSA.Upvote 0");
+            app.Execute("tap MessageOSA.OpenComments 0");
+            app.Execute("db comments/p1/mm {\"body\":\"live\",\"userId\":\"bob\",\"created\":7" + place);
+            Assert.Matches(string.Format("3 votes \\(you \\+1\\) \\| 3 comments\\\\n  {0}: nice\\\\n  {1}: later\\\\n  {0}: live", Steps.Named("Bob"), Steps.Named("Carl")),
+                app.Execute("screen"));
         }
 
         [Fact]
@@ -138,8 +178,8 @@ namespace chat.tests
             app.Execute("tap InboxButtonController.OpenInbox");
             string screen = app.Execute("screen");
             Assert.Contains("[InboxController]", screen);
-            Assert.Contains("item0: \"Bob: one\\n0 s | 0 votes | 0 comments (3 unread) | following", screen);
-            Assert.Contains("item1: \"Bob: two", screen);
+            Assert.Matches("item0: \"" + Steps.Named("Bob") + ": one\\\\n0 s \\| 0 votes \\| 0 comments \\(3 unread\\) \\| following", screen);
+            Assert.Matches("item1: \"" + Steps.Named("Bob") + ": two", screen);
             app.Execute("tap MessageOSA.OpenComments 0");
             Assert.Equal("0", Steps.Db(inbox + "/m1/unreadCommentCount"));
             app.Execute("back");

@@ -439,6 +439,7 @@ namespace chat.tests
             GPSPoint east = GPSHelpers.CalculateDestination(pointA, new GPSHelpers.DisplacementVector(1000, Math.PI / 2));
             Assert.True(east.longitude > pointA.longitude);
             Assert.InRange(GPSHelpers.FastDistance(pointA, east), 998, 1002);
+            Assert.InRange(GPSHelpers.FastDistance(pointA, GPSHelpers.CalculateDestination(pointA, new GPSHelpers.DisplacementVector(0, 0))), 0, 0.05);
         }
 
         [Fact]
@@ -509,6 +510,9 @@ namespace chat.tests
         {
             Assert.Equal("BBBB/GGGG/GGGG/BBBB", Rows(Texture(4, 2, (x, y) => green).ResampleAndLetterbox(4, 4, Color.blue)));
             Assert.Equal("BGGB/BGGB/BGGB/BGGB", Rows(Texture(2, 4, (x, y) => green).ResampleAndLetterbox(4, 4, Color.blue)));
+            // A sample position between -1 and 0 lies in the band, not on the first row or column.
+            Assert.StartsWith("BBBB/", Rows(Texture(3, 2, (x, y) => green).ResampleAndLetterbox(4, 4, Color.blue)));
+            Assert.All(Rows(Texture(2, 3, (x, y) => green).ResampleAndLetterbox(4, 4, Color.blue)).Split('/'), row => Assert.Equal('B', row[0]));
         }
 
         [Fact]

@@ -63,7 +63,7 @@ namespace chat.tests
         {
             var app = new HostSession();
             app.Execute("tap TutorialController.Next");
-            Facebook.Unity.FB.CancelNextLogin = true;
+            app.Execute("facebook cancel");
             app.Execute("tap WelcomeSignUpController.SignUpWithFacebook");
             Assert.Contains("button facebookButton\n", app.Execute("screen"));
             Assert.Contains("[WelcomeSignUpController]", app.Execute("screen"));
@@ -127,7 +127,7 @@ namespace chat.tests
             Assert.Contains("\"l\":[42.27383,-71.809798]", Steps.Db("geo_users/" + Steps.Me()));
 
             app = new HostSession();
-            EngineLoop.Run(() => Input.location.SetFailed());
+            app.Execute("gps fail");
             app.Execute("wait 1");
             Assert.Contains("[GPSErrorController]", app.Execute("screen"));
             app.Execute("back");

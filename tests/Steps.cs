@@ -56,6 +56,14 @@ namespace chat.tests
             }
         }
 
+        /// <summary>
+        /// A pattern for a name as the message lists show it, in its colour.
+        /// </summary>
+        public static string Named(string name)
+        {
+            return "<color=#[0-9A-F]{8}>" + name + "</color>";
+        }
+
         public static string Me()
         {
             return ChatManagers.Instance.deviceUserManager.GetDeviceID();

@@ -13,7 +13,8 @@ namespace chat.api
         public UserTopics(string geohash, List<string> topics)
         {
             this.geohash = geohash;
-            this.topics = topics;
+            // The database keeps no empty list, so a record read back without one follows none.
+            this.topics = topics ?? new List<string>();
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using chat.entity;
 using chat.manager;
 using chat.utils;
@@ -9,9 +10,10 @@ using UnityEngine.UI;
 namespace chat.controller
 {
     /// <summary>
-    /// The list of messages in the thread, photo and inbox panels. Each item shows its author, the
-    /// censored body with its topic highlighted, its age, votes, comments and photo; the user votes,
-    /// follows a message, opens its comments and writes one.
+    /// The list of messages in the thread, photo and inbox panels. Each item shows its author (in
+    /// the colour picked for the name), the censored body with its topic highlighted, its age,
+    /// votes, comments (oldest first) and photo; the user votes, follows a message, opens its
+    /// comments and writes one.
     /// </summary>
     public class MessageOSA : MonoBehaviour
     {
@@ -23,6 +25,7 @@ namespace chat.controller
         private List<TextMeshProUGUI> itemViews = new List<TextMeshProUGUI>();
         private List<Image> itemPhotos = new List<Image>();
         private Dictionary<string, string> displayNames = new Dictionary<string, string>();
+        private Dictionary<string, Color> displayNameColors = new Dictionary<string, Color>();
         private Dictionary<string, Dictionary<string, int>> voteMaps = new Dictionary<string, Dictionary<string, int>>();
         private Dictionary<string, int> userVotes = new Dictionary<string, int>();
         private Dictionary<string, List<CommentBundle>> comments = new Dictionary<string, List<CommentBundle>>();
@@ -80,6 +83,7 @@ namespace chat.controller
             if (chatCache.ContainsDisplayName(userId))
             {
                 displayNames[userId] = chatCache.GetDisplayName(userId);
+                displayNameColors[userId] = ChatManagers.Instance.pinAndPhotoManager.GetDisplayNameColor(userId);
             }
             else
             {
@@ -103,6 +107,7 @@ namespace chat.controller
         public void OnGotDisplayName(string userId, string displayName, Color color)
         {
             displayNames[userId] = displayName;
+            displayNameColors[userId] = color;
             RefreshViews();
         }
 
@@ -284,7 +289,7 @@ namespace chat.controller
             }
             if (messageId.Equals(openMessageId))
             {
-                foreach (CommentBundle commentBundle in messageComments)
+                foreach (CommentBundle commentBundle in messageComments.OrderBy(comment => comment.chatComment.created))
                 {
                     text.AppendFormat("\n  {0}: {1}", GetDisplayName(commentBundle.chatComment.userId), Censor.CensorText(commentBundle.chatComment.body));
                 }
@@ -294,7 +299,8 @@ namespace chat.controller
 
         private string GetDisplayName(string userId)
         {
-            return displayNames.ContainsKey(userId) ? displayNames[userId] : "...";
+            return displayNames.ContainsKey(userId)
+                ? string.Format("<color=#{0}>{1}</color>", ColorUtility.ToHtmlStringRGBA(displayNameColors[userId]), displayNames[userId]) : "...";
         }
     }
 }

@@ -28,8 +28,16 @@ namespace chat.controller
             notificationCount = 1;
             countText = new GameObject("count").AddComponent<TextMeshPro>();
             countText.transform.SetParent(transform, false);
-            TransformConvertorController.AddComponent(gameObject, location, geohash, TransformManager.pinRank);
+            countText.color = color;
+            // The grid cell is taken once the pin is shown (Start), so a pin hidden at once never
+            // pushes a shown one out of its cell.
+            TransformConvertorController.Create(gameObject, geohash, TransformManager.pinRank).SetLocationButIgnoreManager(location);
             RefreshCount();
+        }
+
+        private void Start()
+        {
+            UpdateNodePosition(GetFilter());
         }
 
         public void AddMessage(string tag, GPSPoint location, MessageBundle messageBundle)
@@ -56,11 +64,12 @@ namespace chat.controller
         }
 
         /// <summary>
-        /// Moves the pin to the centre of its messages of the topic, where it holds any.
+        /// Moves the pin to the centre of its messages of the topic, where it holds any. A hidden pin
+        /// holds no grid cell; it takes one when it is shown.
         /// </summary>
         public void UpdateNodePosition(string tag)
         {
-            if (messageNode.ContainsMessagesOfTag(tag))
+            if (gameObject.activeSelf && messageNode.ContainsMessagesOfTag(tag))
             {
                 GetComponent<TransformConvertorController>().SetLocation(messageNode.GetCenter(tag));
             }

@@ -28,6 +28,19 @@ namespace chat.controller
             oldGeohash = geohash;
             subscriptions = new List<string>(topics);
             RefreshText();
+            FollowFix();
+        }
+
+        /// <summary>
+        /// Moves the push subscriptions of the followed topics to the cells around the fix when it
+        /// lies in another topic cell than the one they were made around.
+        /// </summary>
+        public void FollowFix()
+        {
+            if (subscriptions.Count > 0 && ChatManagers.Instance.gpsManager.GetGPS() != null && !GetCurrentGeohash().Equals(oldGeohash))
+            {
+                ChatManagers.Instance.geofireManager.ResubscribeAll(GetCurrentGeohash());
+            }
         }
 
         public List<string> GetSubscriptions()

@@ -32,7 +32,7 @@ namespace chat.controller
             return controller;
         }
 
-        private static TransformConvertorController Create(GameObject gameObject, string id, int rank)
+        public static TransformConvertorController Create(GameObject gameObject, string id, int rank)
         {
             TransformConvertorController controller = gameObject.AddComponent<TransformConvertorController>();
             controller.id = id;

@@ -11,13 +11,14 @@ namespace chat.manager
 {
     /// <summary>
     /// Puts the messages and photos around the user into the pin tree, and hands what arrives for
-    /// them (photos, names, votes, comments) on to the thread and inbox panels.
+    /// them (photos, names, votes, comments) on to the thread, photo thread and inbox panels.
     /// </summary>
     public class PinAndPhotoManager
     {
         private const int messageGeohashPrecision = 8;
 
         public GeohashTree geohashTree { get; private set; }
+        private Dictionary<string, Color> displayNameColors = new Dictionary<string, Color>();
 
         public PinAndPhotoManager()
         {
@@ -60,31 +61,48 @@ namespace chat.manager
         {
             GetThread().OnPhotoDownloaded(messageId);
             GetInbox().OnPhotoDownloaded(messageId);
+            GetPhotoThread().OnPhotoDownloaded(messageId);
         }
 
         public void RefreshDisplayName(string userId, string displayName)
         {
-            Color color = ChatUtils.RandomColor();
+            Color color = GetDisplayNameColor(userId);
             GetThread().OnGotDisplayName(userId, displayName, color);
             GetInbox().OnGotDisplayName(userId, displayName, color);
+            GetPhotoThread().OnGotDisplayName(userId, displayName, color);
+        }
+
+        /// <summary>
+        /// The colour a user's name is shown in, picked once for the user.
+        /// </summary>
+        public Color GetDisplayNameColor(string userId)
+        {
+            if (!displayNameColors.ContainsKey(userId))
+            {
+                displayNameColors[userId] = ChatUtils.RandomColor();
+            }
+            return displayNameColors[userId];
         }
 
         public void OnVotesDownloaded(string messageId, Dictionary<string, int> voteCounts, int myVote)
         {
             GetThread().SetVotes(messageId, voteCounts, myVote);
             GetInbox().SetVotes(messageId, voteCounts, myVote);
+            GetPhotoThread().SetVotes(messageId, voteCounts, myVote);
         }
 
         public void OnCommentsDownloaded(string messageId, List<CommentBundle> commentBundles)
         {
             GetThread().SetComments(messageId, commentBundles);
             GetInbox().SetComments(messageId, commentBundles);
+            GetPhotoThread().SetComments(messageId, commentBundles);
         }
 
         public void AddComment(string messageId, CommentBundle commentBundle)
         {
             GetThread().AddComment(messageId, commentBundle);
             GetInbox().AddComment(messageId, commentBundle);
+            GetPhotoThread().AddComment(messageId, commentBundle);
         }
 
         public void OnGotMessageSubscriptionStatus(string messageId, bool isSubscribed)
@@ -98,6 +116,11 @@ namespace chat.manager
         private MessageThreadController GetThread()
         {
             return ChatManagers.Instance.uiManager.GetUIController<MessageThreadController>();
+        }
+
+        private PhotoThreadController GetPhotoThread()
+        {
+            return ChatManagers.Instance.uiManager.GetUIController<PhotoThreadController>();
         }
 
         private InboxController GetInbox()

@@ -135,8 +135,8 @@ namespace chat.utils {
             for (int y = 0; y < targetHeight; y++) {
 
                 float tempYf = (y / factor) + yOffset;
-                // The cast truncates toward zero, so positions between -1 and 0 count as row 0.
-                int tempY = (int) tempYf;
+                // Floored, so positions between -1 and 0 fall in the background band.
+                int tempY = (int) Floor(tempYf);
 
                 // Check if resized pixel is inside of old image
                 if (tempY >= sourceHeight || tempY < 0) {
@@ -160,7 +160,7 @@ namespace chat.utils {
                    for (int x = 0; x < targetWidth; x++) {
                       int index = x + y * targetWidth;
                       float tempXf = (x / factor) + xOffset;
-                      int tempX = (int) tempXf;
+                      int tempX = (int) Floor(tempXf);
                     
                       if (tempX >= sourceWidth || tempX < 0) {
                          scaled[index] = clr;

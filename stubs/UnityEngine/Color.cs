@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (Color, Color32): float and byte RGBA colours with the named
-// colours white and blue, HSV to RGB conversion and the conversion from Color to Color32.
+// colours white and blue, HSV to RGB conversion, the conversion from Color to Color32, and
+// ColorUtility's hex strings (as TextMesh Pro's rich-text colour tags take them).
 using System;
 using System.Globalization;
 
@@ -77,6 +78,21 @@ namespace UnityEngine
         public override string ToString()
         {
             return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
+        }
+    }
+
+    public static class ColorUtility
+    {
+        public static string ToHtmlStringRGB(Color color)
+        {
+            Color32 c = color;
+            return string.Format("{0:X2}{1:X2}{2:X2}", c.r, c.g, c.b);
+        }
+
+        public static string ToHtmlStringRGBA(Color color)
+        {
+            Color32 c = color;
+            return ToHtmlStringRGB(color) + c.a.ToString("X2");
         }
     }
 

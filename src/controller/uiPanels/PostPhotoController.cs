@@ -1,4 +1,5 @@
 using chat.manager;
+using chat.utils;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -11,6 +12,12 @@ namespace chat.controller.uiPanels
     /// </summary>
     public class PostPhotoController : Panel
     {
+        /// <summary>
+        /// A larger photo is shrunk to this longest side before encoding, so that even a phone
+        /// camera's photo stays under the 256 KB that CloudStorageManager downloads.
+        /// </summary>
+        private const int maxPhotoSide = 640;
+
         [SerializeField] private Image photoImage;
         [SerializeField] private TMP_InputField captionField;
         [SerializeField] private TextMeshProUGUI quotaText;
@@ -35,7 +42,13 @@ namespace chat.controller.uiPanels
                 quotaText.text = "You have posted all of today's photos.";
                 return;
             }
-            byte[] photoBytes = photo.EncodeToJPG(chatManagers.chatSettingsManager.photoCompressionValue);
+            Texture2D photoToPost = photo;
+            float scale = (float)maxPhotoSide / Mathf.Max(photo.width, photo.height);
+            if (scale < 1f)
+            {
+                photoToPost = photo.ResampleAndCrop(Mathf.RoundToInt(photo.width * scale), Mathf.RoundToInt(photo.height * scale));
+            }
+            byte[] photoBytes = photoToPost.EncodeToJPG(chatManagers.chatSettingsManager.photoCompressionValue);
             chatManagers.geofireManager.DeviceWriteNewPhoto(captionField.text, chatManagers.deviceUserManager.GetDeviceID(),
                 chatManagers.gpsManager.GetGPS(), photoBytes);
             chatManagers.uiManager.GoBack();

@@ -1,6 +1,7 @@
 // Stand-in for Firebase Cloud Messaging (Firebase.Messaging.FirebaseMessaging and its message
 // types): the device's registration token is handed to each TokenReceived handler when attached,
-// topic subscriptions are recorded, and DeliverMessage plays a push arriving from the service.
+// topic subscriptions are recorded, and DeliverMessage plays a push arriving from the service
+// (to this device, or to a topic it follows).
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -73,9 +74,14 @@ namespace Firebase.Messaging
             subscribedTopics = new HashSet<string>();
         }
 
-        // Stand-in control: a notification push arrives; MessageReceived is raised later.
-        public static void DeliverMessage(string title, string body)
+        // Stand-in control: a notification push arrives; MessageReceived is raised later. A push sent
+        // to a topic reaches the device only while it is subscribed to that topic.
+        public static void DeliverMessage(string title, string body, string topic = null)
         {
+            if (topic != null && !subscribedTopics.Contains(topic))
+            {
+                return;
+            }
             FirebaseMessage message = new FirebaseMessage(new FirebaseNotification(title, body));
             MainThreadQueue.Run(() =>
             {
