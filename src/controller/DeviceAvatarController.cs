@@ -11,8 +11,8 @@ namespace chat.controller
     /// <summary>
     /// The device user on the map. Each new fix moves the avatar, writes the user's location and
     /// moves the geo queries (the first fix starts them) and the followed topics' push
-    /// subscriptions. The user may drag the avatar up to
-    /// AdjustPositionManager's radius away from the fix.
+    /// subscriptions. The user may drag the avatar up to AdjustPositionManager's radius away from
+    /// the fix.
     /// </summary>
     public class DeviceAvatarController : MonoBehaviour
     {
