@@ -69,6 +69,12 @@ namespace chat.tests
             Steps.Fix(app, Steps.Lat + north, Steps.Lon);
             Assert.True(GPSHelpers.FastDistance(StoredLocation(Steps.Me()), new GPSPoint(Steps.Lat + north, Steps.Lon)) < 1);
             Assert.Contains("dan at", app.Execute("screen"));
+
+            // A failure after a fix keeps the user where the last fix was.
+            app.Execute("gps fail");
+            app.Execute("wait 1");
+            Assert.True(GPSHelpers.FastDistance(StoredLocation(Steps.Me()), new GPSPoint(Steps.Lat + north, Steps.Lon)) < 1);
+            Assert.Contains("dan at", app.Execute("screen"));
         }
 
         [Fact]
@@ -117,7 +123,11 @@ namespace chat.tests
             LineRenderer renderer = line.GetComponentInChildren<LineRenderer>();
             Assert.Equal(ChatManagers.Instance.GetWorldPositionV3(ChatManagers.Instance.gpsManager.GetGPS()), renderer.GetPosition(0));
             Assert.Equal(ChatManagers.Instance.GetWorldPositionV3(target), renderer.GetPosition(1));
-            app.Execute("wait 8");
+            app.Execute("wait 3");
+            EngineLoop.Run(() => ChatManagers.Instance.flagManager.ShowFlag(target));
+            app.Execute("wait 7");
+            Assert.True(flag.activeSelf);
+            app.Execute("wait 1");
             Assert.False(flag.activeSelf);
         }
 

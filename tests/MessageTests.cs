@@ -118,6 +118,11 @@ namespace chat.tests
             Assert.Contains("filter: #food", screen);
             Assert.Contains(Cell(8) + " at", screen);
             Assert.DoesNotContain(Cell(8, MessageLat + 0.0005) + " at", screen);
+            // Pins created or filled under the filter follow it.
+            Steps.Run(app, Message("m4", "latte #coffee", MessageLat + 0.003) + "\n" + Message("m5", "soup #food", MessageLat + 0.0005));
+            screen = app.Execute("screen");
+            Assert.DoesNotContain(Cell(8, MessageLat + 0.003) + " at", screen);
+            Assert.Contains(Cell(8, MessageLat + 0.0005) + " at", screen);
             app.Execute("tap PinController.ShowThread " + Cell(8));
             screen = app.Execute("screen");
             Assert.Contains("pizza", screen);

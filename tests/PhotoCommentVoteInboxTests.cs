@@ -131,6 +131,11 @@ namespace chat.tests
             app.Execute("db comments/p1/mm {\"body\":\"live\",\"userId\":\"bob\",\"created\":7" + place);
             Assert.Matches(string.Format("3 votes \\(you \\+1\\) \\| 3 comments\\\\n  {0}: nice\\\\n  {1}: later\\\\n  {0}: live", Steps.Named("Bob"), Steps.Named("Carl")),
                 app.Execute("screen"));
+
+            // Followed here, it is followed in the thread list behind.
+            app.Execute("tap MessageOSA.ToggleSubscription 0");
+            app.Execute("back");
+            Assert.Contains("| following", app.Execute("screen"));
         }
 
         [Fact]
@@ -156,11 +161,15 @@ namespace chat.tests
             app.Execute("tap MessageOSA.ToggleSubscription 0");
             Assert.Equal("\"standin-fcm-token-1\"", Steps.Db("message_subscriptions/m1/" + Steps.Me()));
             Assert.Contains("\"unreadCommentCount\":0", Steps.Db("inbox/" + Steps.Me() + "/m1"));
+            app.Execute("back");
+            app.Execute("tap InboxButtonController.OpenInbox");
             Assert.Contains("| following", app.Execute("screen"));
             app.Execute("tap MessageOSA.ToggleSubscription 0");
             Assert.Null(Steps.Db("message_subscriptions/m1"));
             Assert.Null(Steps.Db("inbox/" + Steps.Me()));
-            Assert.DoesNotContain("following", app.Execute("screen"));
+            app.Execute("back");
+            app.Execute("tap InboxButtonController.OpenInbox");
+            Assert.DoesNotContain("item0", app.Execute("screen"));
         }
 
         [Fact]

@@ -66,9 +66,7 @@ public class ChatSimulator : MonoBehaviour
 
     public static string GetARandomUserId()
     {
-        // Unity's int Random.Range excludes the upper bound, so this picks chatUser1 to chatUser48
-        // and never the last simulated user.
-        return userTitle + Random.Range(1, simulationUserCount - 1);
+        return userTitle + Random.Range(1, simulationUserCount);
     }
 
     /// <summary>

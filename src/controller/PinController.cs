@@ -17,6 +17,7 @@ namespace chat.controller
         private int precisionIndex;
         private int notificationCount;
         private TextMeshPro countText;
+        private bool hiddenByFilter;
         public Color color { get; private set; }
 
         public void Init(string tag, GPSPoint location, MessageBundle messageBundle, string geohash, int precisionIndex, Color color)
@@ -33,6 +34,12 @@ namespace chat.controller
             // pushes a shown one out of its cell.
             TransformConvertorController.Create(gameObject, geohash, TransformManager.pinRank).SetLocationButIgnoreManager(location);
             RefreshCount();
+            // Created under a topic filter it doesn't match, it starts hidden as ApplyFilter would
+            // leave it; GeohashTree hides it anyway where its layer isn't shown.
+            if (!messageNode.ContainsMessagesOfTag(GetFilter()))
+            {
+                ToggleDisplayAndInteraction(GetFilter());
+            }
         }
 
         private void Start()
@@ -49,6 +56,10 @@ namespace chat.controller
             messageNode.AddMessagePoint(tag, location, messageBundle);
             notificationCount++;
             UpdateNodePosition(GetFilter());
+            if (hiddenByFilter)
+            {
+                ToggleDisplayAndInteraction(GetFilter());
+            }
         }
 
         public void UpdateColor(Color color)
@@ -59,6 +70,7 @@ namespace chat.controller
 
         public void SetInvisibileAndNotInteractable()
         {
+            hiddenByFilter = false;
             GetComponent<TransformConvertorController>().ReleaseCell();
             gameObject.SetActive(false);
         }
@@ -77,7 +89,8 @@ namespace chat.controller
         }
 
         /// <summary>
-        /// Shown, and tappable, only while it holds messages of the topic.
+        /// Shown, and tappable, only while it holds messages of the topic; one hidden for the topic
+        /// is shown again when a message of the topic joins it.
         /// </summary>
         public void ToggleDisplayAndInteraction(string tag)
         {
@@ -89,6 +102,7 @@ namespace chat.controller
             else
             {
                 SetInvisibileAndNotInteractable();
+                hiddenByFilter = true;
             }
         }
 

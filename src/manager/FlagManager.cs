@@ -13,6 +13,7 @@ namespace chat.manager {
 
     private GameObject flag;
 		private TransformConvertorController transformConvertorController;
+		private int showCount;
 
 		public FlagManager() {}
 
@@ -34,14 +35,15 @@ namespace chat.manager {
 				transformConvertorController.SetLocationButIgnoreManager(location);
 			}
 
-			// Each call starts a new timer without stopping earlier ones, so an earlier timer can
-			// hide a flag shown again less than 8 seconds later.
-			Singleton<RunnableManager>.Instance.Run(HideFlagAfterTime());
+			// Only the timer of the latest call hides the flag.
+			Singleton<RunnableManager>.Instance.Run(HideFlagAfterTime(++showCount));
 		}
-		private IEnumerator HideFlagAfterTime() {
+		private IEnumerator HideFlagAfterTime(int show) {
 			flag.SetActive(true);
 			yield return new WaitForSeconds(8f);
-			flag.SetActive(false); 
+			if (show == showCount) {
+				flag.SetActive(false);
+			}
 		}
 	}
 }

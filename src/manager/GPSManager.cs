@@ -8,7 +8,8 @@ namespace chat.manager
 {
     /// <summary>
     /// Reads the device's location service and smooths the fixes (median of the last few). Where
-    /// location is switched off or fails, the app runs at GPSHelpers.offlineStartGPSPoint.
+    /// location is switched off or fails before the first fix, the app runs at
+    /// GPSHelpers.offlineStartGPSPoint; a failure after a fix keeps the last smoothed fix.
     /// </summary>
     public class GPSManager
     {
@@ -60,7 +61,7 @@ namespace chat.manager
                 yield return null;
             }
             Debug.LogError("GPSManager: the location service failed");
-            isOffline = true;
+            isOffline = !hasFix;
             Singleton<ChatManagers>.Instance.uiManager.ShowPanel<GPSErrorController>();
         }
     }

@@ -107,7 +107,7 @@ namespace chat.manager
 
         public void OnGotMessageSubscriptionStatus(string messageId, bool isSubscribed)
         {
-            foreach (MessageOSA messageOSA in Object.FindObjectsOfType<MessageOSA>())
+            foreach (MessageOSA messageOSA in Object.FindObjectsOfType<MessageOSA>(true))
             {
                 messageOSA.SetSubscriptionStatus(messageId, isSubscribed);
             }

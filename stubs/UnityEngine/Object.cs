@@ -128,10 +128,10 @@ namespace UnityEngine
             return null;
         }
 
-        public static T[] FindObjectsOfType<T>() where T : Object
+        public static T[] FindObjectsOfType<T>(bool includeInactive = false) where T : Object
         {
             List<T> found = new List<T>();
-            foreach (Object o in World.FindObjects(typeof(T)))
+            foreach (Object o in World.FindObjects(typeof(T), includeInactive))
             {
                 found.Add((T)o);
             }

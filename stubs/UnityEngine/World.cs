@@ -45,11 +45,11 @@ namespace UnityEngine
             behaviours.Add(behaviour);
         }
 
-        internal static IEnumerable<Object> FindObjects(Type type)
+        internal static IEnumerable<Object> FindObjects(Type type, bool includeInactive = false)
         {
             foreach (GameObject go in objects.ToArray())
             {
-                if (!go.activeInHierarchy)
+                if (!go.activeInHierarchy && !includeInactive)
                 {
                     continue;
                 }

@@ -18,11 +18,7 @@ namespace chat.controller.uiPanels
         {
             // Sorts the caller's list in place, so the caller sees the reordered list too.
             messageBundles.Sort(new SortByUnreadCommentCount());
-            // An empty list starts no coroutine, so the previous items stay on screen.
-            if (messageBundles.Count > 0)
-            {
-                StartCoroutine(SetThreadMessagesTimed(messageBundles));
-            }
+            StartCoroutine(SetThreadMessagesTimed(messageBundles));
         } 
         private IEnumerator SetThreadMessagesTimed(List<MessageBundle> messageBundles)
         {
