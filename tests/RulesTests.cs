@@ -144,6 +144,9 @@ namespace chat.tests
         public void ApplyFilterHidesThePinsOfTheShownLayerThatHoldNoMessageOfTheTopic()
         {
             GeohashTree tree = TreeWith((cellA, pointA, "pizza", "m1"), (cellB, pointB, "tacos", "m2"));
+            // Before any zoom update no layer is shown, so the filter shows nothing.
+            tree.ApplyFilter("pizza");
+            Assert.False(Shown(tree, cellA));
             EngineLoop.Run(() => tree.UpdatePrecisionLayerVisibility(18));
 
             EngineLoop.Run(() => tree.ApplyFilter("pizza"));

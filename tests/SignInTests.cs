@@ -35,7 +35,7 @@ namespace chat.tests
             Assert.Contains("already in use by another account", app.Execute("screen"));
             app.Execute("type EmailSignUpController.inputEmailField bob@example.com");
             app.Execute("tap EmailSignUpController.Login");
-            Assert.Contains("No user corresponding to this email exists.", app.Execute("screen"));
+            Assert.Contains("There is no user record corresponding to this email address.", app.Execute("screen"));
         }
 
         [Fact]

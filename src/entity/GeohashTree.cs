@@ -209,7 +209,7 @@ namespace chat.entity
                 message.UpdateNodePosition(tag);
             }
 
-            if (!hideAllPins)
+            if (!hideAllPins && !IsStillInitializing())
             {
                 foreach (var layer in geoHashLayeredTree)
                 {

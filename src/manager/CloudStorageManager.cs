@@ -33,10 +33,8 @@ namespace chat.manager {
 			// Re-reads the root reference before each upload instead of relying on the one cached
 			// by the constructor.
 			storage_ref = storage.RootReference;
-			StorageReference photo_ref = storage_ref.Child(Path.Combine(ChatConstants.GetPhotoStorageDir(), messageId));
-			// ContinueWith may run off the main thread; callbacks here must not assume Unity's
-			// main thread.
-			photo_ref.PutBytesAsync(custom_bytes).ContinueWith(task => {
+			StorageReference photo_ref = storage_ref.Child(ChatConstants.GetPhotoStorageDir() + "/" + messageId);
+			photo_ref.PutBytesAsync(custom_bytes).ContinueWithOnMainThread(task => {
 				if (task.IsFaulted || task.IsCanceled) {
 					Debug.Log(task.Exception.ToString());
 				} else {
@@ -58,10 +56,10 @@ namespace chat.manager {
 				dir.Create();
 			}			
 
-			StorageReference photo_ref = storage_ref.Child(Path.Combine(ChatConstants.GetPhotoStorageDir(), messageId));
+			StorageReference photo_ref = storage_ref.Child(ChatConstants.GetPhotoStorageDir() + "/" + messageId);
 			String localPhotoPath = Path.Combine(Application.persistentDataPath, Path.Combine(ChatConstants.GetPhotoStorageDir(), messageId));
 			// Downloads fail for files larger than 256 * 1024 = 262144 bytes (256 KB).
-			photo_ref.GetBytesAsync(256 * 1024).ContinueWith(task => {
+			photo_ref.GetBytesAsync(256 * 1024).ContinueWithOnMainThread(task => {
 				if (task.IsFaulted || task.IsCanceled) {
 					Debug.Log(task.Exception.ToString());
 				} else {

@@ -21,7 +21,7 @@ namespace chat.manager {
 			FirebaseAuth auth = Singleton<ChatManagers>.Instance.firebaseAuthManager.auth;
 
 			// The new account is signed in but not let into the app until its email is verified.
-			auth.CreateUserWithEmailAndPasswordAsync(email, password).ContinueWith(task => {
+			auth.CreateUserWithEmailAndPasswordAsync(email, password).ContinueWithOnMainThread(task => {
 				EmailSignUpController emailSignUpController = Singleton<ChatManagers>.Instance.uiManager.GetUIController<EmailSignUpController>();
 
 				emailSignUpController.EnableButton(); 
@@ -31,8 +31,8 @@ namespace chat.manager {
 				}
 				if (task.IsFaulted) {
 					Debug.LogError("CreateUserWithEmailAndPasswordAsync encountered an error: " + task.Exception);
-					// The email address is already in use by another account
-					emailSignUpController.DisplayErrorMessage("The email address is already in use by another account.");
+					// The failure's own reason: the email in use or badly formatted, a weak password...
+					emailSignUpController.DisplayErrorMessage(task.Exception.GetBaseException().Message);
 					return;
 				}
 
@@ -52,9 +52,17 @@ namespace chat.manager {
 			Debug.Log("SendVerification");
 
 			FirebaseAuth auth = Singleton<ChatManagers>.Instance.firebaseAuthManager.auth;
-			// The message is shown whether or not sending succeeded, since the task result is not
-			// checked.
-			auth.CurrentUser.SendEmailVerificationAsync().ContinueWith(t => {
+			// The message is shown only once sending succeeded.
+			auth.CurrentUser.SendEmailVerificationAsync().ContinueWithOnMainThread(t => {
+				if (t.IsCanceled) {
+					Debug.LogError("SendEmailVerificationAsync was canceled.");
+					return;
+				}
+				if (t.IsFaulted) {
+					Debug.LogError("SendEmailVerificationAsync encountered an error: " + t.Exception);
+					Singleton<ChatManagers>.Instance.uiManager.GetUIController<EmailSignUpController>().DisplayErrorMessage(t.Exception.GetBaseException().Message);
+					return;
+				}
 				Debug.Log("SendEmailVerificationAsync Success");
 				Singleton<ChatManagers>.Instance.uiManager.GetUIController<EmailSignUpController>().DisplayErrorMessage("A verification email was sent to your address. Please login below once verified.");
 			});
@@ -66,7 +74,7 @@ namespace chat.manager {
 			FirebaseAuth auth = Singleton<ChatManagers>.Instance.firebaseAuthManager.auth;
 			Credential credential = EmailAuthProvider.GetCredential(email, password);
 
-			auth.SignInWithCredentialAsync(credential).ContinueWith(task => {
+			auth.SignInWithCredentialAsync(credential).ContinueWithOnMainThread(task => {
 				Debug.Log("SignInWithCredentialAsync task has returned.");
 				emailSignUpController.EnableButton();
 				if (task.IsCanceled) {
@@ -75,7 +83,7 @@ namespace chat.manager {
 				}
 				if (task.IsFaulted) {
 					Debug.LogError("SignInWithCredentialAsync encountered an error: " + task.Exception);
-					emailSignUpController.DisplayErrorMessage("No user corresponding to this email exists.");
+					emailSignUpController.DisplayErrorMessage(task.Exception.GetBaseException().Message);
 					return;
 				}
 

@@ -106,7 +106,7 @@ namespace chat.manager {
 			
 			// Only failures are handled here; a successful sign-in fires AuthStateChanged in
 			// FirebaseAuthManager, which creates the device user.
-			auth.SignInWithCredentialAsync(credential).ContinueWith(task => {
+			auth.SignInWithCredentialAsync(credential).ContinueWithOnMainThread(task => {
 				Singleton<ChatManagers>.Instance.uiManager.GetUIController<WelcomeSignUpController>().EnableButton();
 				if (task.IsCanceled) {
 					Debug.LogError("SignInWithCredentialAsync was canceled.");

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Firebase.Database;
+using Firebase.Extensions;
 using System;
 using Newtonsoft.Json;
 using chat.controller;
@@ -41,7 +42,7 @@ namespace chat.manager
         {
             Debug.Log("GetConfig");
             var messageUserData = root.Child(ChatConstants.CONFIG);
-            messageUserData.GetValueAsync().ContinueWith(x =>
+            messageUserData.GetValueAsync().ContinueWithOnMainThread(x =>
             {
                 if (x.Result == null)
                 {
@@ -204,7 +205,7 @@ namespace chat.manager
             int day = TimeUtils.GetDayTimestamp();
             var photoQuotaPath = root.Child(ChatConstants.GetPhotoQuotaPath());
             var messageUserData = photoQuotaPath.Child(userId).Child(day.ToString());
-            messageUserData.GetValueAsync().ContinueWith(x =>
+            messageUserData.GetValueAsync().ContinueWithOnMainThread(x =>
             {
                 if (x.Result == null)
                 {
@@ -410,7 +411,7 @@ namespace chat.manager
         public void GetUserStaticDataQuery(string userId)
         {
             var messageUserData = root.Child(ChatConstants.GetStaticUsersPath());
-            messageUserData.Child(userId).GetValueAsync().ContinueWith(x =>
+            messageUserData.Child(userId).GetValueAsync().ContinueWithOnMainThread(x =>
             {
                 if (x.Result == null)
                 {
@@ -444,7 +445,7 @@ namespace chat.manager
             var geofireUsersPath = root.Child(ChatConstants.GetGeoUsersPath());
             // Both a missing node and a node without children count as "no profile", and either
             // one shows the create-profile panel.
-            geofireUsersPath.Child(ChatManagers.Instance.deviceUserManager.GetDeviceID()).GetValueAsync().ContinueWith(x =>
+            geofireUsersPath.Child(ChatManagers.Instance.deviceUserManager.GetDeviceID()).GetValueAsync().ContinueWithOnMainThread(x =>
            {
                if (x.Result == null)
                {
@@ -473,7 +474,7 @@ namespace chat.manager
         {
             Debug.Log("GetDeviceUserStaticDataQuery");
             var messageUserData = root.Child(ChatConstants.GetStaticUsersPath());
-            messageUserData.Child(ChatManagers.Instance.deviceUserManager.GetDeviceID()).GetValueAsync().ContinueWith(x =>
+            messageUserData.Child(ChatManagers.Instance.deviceUserManager.GetDeviceID()).GetValueAsync().ContinueWithOnMainThread(x =>
              {
                  if (x.Result == null)
                  {
@@ -499,7 +500,7 @@ namespace chat.manager
         {
             Debug.Log("GetVoteCount");
             var messageUserData = root.Child(ChatConstants.GetVotesPath());
-            messageUserData.Child(messageId).GetValueAsync().ContinueWith(x =>
+            messageUserData.Child(messageId).GetValueAsync().ContinueWithOnMainThread(x =>
             {
                 if (x.Result == null)
                 {
@@ -542,7 +543,7 @@ namespace chat.manager
         {
             Debug.Log("GetComments");
             var messageUserData = root.Child(ChatConstants.GetCommentsPath());
-            messageUserData.Child(messageId).GetValueAsync().ContinueWith(x =>
+            messageUserData.Child(messageId).GetValueAsync().ContinueWithOnMainThread(x =>
             {
                 if (x.Result == null)
                 {
@@ -620,7 +621,7 @@ namespace chat.manager
             dependencyStatus = Firebase.FirebaseApp.CheckDependencies();
             if (dependencyStatus != Firebase.DependencyStatus.Available)
             {
-                Firebase.FirebaseApp.FixDependenciesAsync().ContinueWith(task =>
+                Firebase.FirebaseApp.FixDependenciesAsync().ContinueWithOnMainThread(task =>
                {
                    dependencyStatus = Firebase.FirebaseApp.CheckDependencies();
                    if (dependencyStatus == Firebase.DependencyStatus.Available)
@@ -746,7 +747,7 @@ namespace chat.manager
             if (args.DatabaseError != null)
             {
                 Debug.LogError(args.DatabaseError.Message);
-
+                return;
             }
             Dictionary<string, entity.InboxEntry> subscribedMessages = new Dictionary<string, entity.InboxEntry>();
 
@@ -766,7 +767,7 @@ namespace chat.manager
         public void GetMessageBundle(string messageId)
         {
             var geofireUsersPath = root.Child(ChatConstants.GetGeoMessagesPath());
-            geofireUsersPath.Child(messageId).GetValueAsync().ContinueWith(x =>
+            geofireUsersPath.Child(messageId).GetValueAsync().ContinueWithOnMainThread(x =>
            {
                if (x.Result == null)
                {
@@ -790,7 +791,7 @@ namespace chat.manager
             // An id is looked up in both the message and photo paths. Only the path that holds it
             // calls back, with a separate callback for photos.
             var geofireUsersPath2 = root.Child(ChatConstants.GetGeoPhotosPath());
-            geofireUsersPath2.Child(messageId).GetValueAsync().ContinueWith(x =>
+            geofireUsersPath2.Child(messageId).GetValueAsync().ContinueWithOnMainThread(x =>
             {
                 if (x.Result == null)
                 {
@@ -835,7 +836,7 @@ namespace chat.manager
             Debug.Log("GetSubscriptions");
             string userId = ChatManagers.Instance.deviceUserManager.GetDeviceID();
             var geofireUsersPath = root.Child(ChatConstants.GetSubTopicsPath());
-            geofireUsersPath.Child(userId).GetValueAsync().ContinueWith(x =>
+            geofireUsersPath.Child(userId).GetValueAsync().ContinueWithOnMainThread(x =>
             {
                 chat.controller.TopicFilterController topicFilterController = ChatManagers.Instance.uiManager.GetTopicFilterController();
                 if (x.Result == null)
@@ -963,7 +964,7 @@ namespace chat.manager
             string userId = ChatManagers.Instance.deviceUserManager.GetDeviceID();
 
             var userSubscriptionReference = root.Child(ChatConstants.GetMessageSubscriptionsPath()).Child(messageId).Child(userId);
-            userSubscriptionReference.GetValueAsync().ContinueWith(x =>
+            userSubscriptionReference.GetValueAsync().ContinueWithOnMainThread(x =>
             {
                 // Any value at this node counts as subscribed, whatever its content.
                 if (x.Result != null && x.Result.Exists)

@@ -82,12 +82,12 @@ namespace chat.utils
             regexPattern = regexPattern.Replace(@"\*", ".*?");
             regexPattern = regexPattern.Replace(@"\?", ".");
 
-            // A leading * is removed so the pattern does not start with .*?, which would stretch
-            // the match back to the start of the text.
+            // A leading * matches word characters only, as .*? would stretch the match back to the
+            // start of the text.
             if (regexPattern.StartsWith(".*?"))
             {
                 regexPattern = regexPattern.Substring(3);
-                regexPattern = @"(^\b)*?" + regexPattern;
+                regexPattern = @"\w*?" + regexPattern;
             }
 
             // Word boundaries keep a listed word from matching inside a longer word, except where

@@ -32,9 +32,8 @@ namespace chat.utils
 
         public static string GetInitials(string displayName)
         {
-            // Split() with no arguments splits on any whitespace; runs of spaces give empty parts,
-            // which the length check skips.
-            var split = displayName.Split();
+            // Splits on any whitespace; runs of spaces give no empty parts, so each word counts.
+            var split = displayName.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
             string initials = string.Empty;
             int charLimit = 2;
             // At most the first two words give an initial, for example "Ada Byron King" gives

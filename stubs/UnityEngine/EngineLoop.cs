@@ -25,6 +25,12 @@ namespace UnityEngine
 
         public static string ResourcesRoot { get; set; }
 
+        // The frame loop's scheduler: Unity's main thread.
+        internal static TaskScheduler MainThreadScheduler
+        {
+            get { return scheduler; }
+        }
+
         // A fresh world: every object destroyed, time 0, new scheduler, default device state.
         public static void Reset()
         {

@@ -20,7 +20,7 @@ namespace chat.controller.uiPanels
 
         public GPSPoint nodeCenter { get; private set; }
         public string messageNodeIndex { get; private set; }
-        private List<MessageBundle> filteredMessageBundles;
+        private List<MessageBundle> filteredMessageBundles = new List<MessageBundle>();
         [SerializeField] private Image newestUnderline;
         [SerializeField] private Image popularUnderline;
         [SerializeField] private MessageOSA messageOSA;
@@ -61,8 +61,6 @@ namespace chat.controller.uiPanels
         public void ShowPhotoMessagesPanel()
         {
             List<MessageBundle> photoMessages = new List<MessageBundle>();
-            // Throws if called before the first SetThreadMessages has run, as the list is still
-            // null until then.
             foreach(var messageBundle in filteredMessageBundles)
             {
                 if (ChatManagers.Instance.cacheManager.chatCache.IsPhoto(messageBundle.messageId))
