@@ -41,12 +41,12 @@ namespace chat.utils
         /// </summary>
         public static double FastDistance(Vector2d a, Vector2d b)
         {
-            // Vector2d holds latitude in x and longitude in y. The constant is π/180. One degree
+            // Vector2d holds latitude in x and longitude in y. Deg2Rad is π/180. One degree
             // of latitude works out to 0.0174533 × 6378137 ≈ 111319 m.
-            var lat1 = a.x * 0.01745329238474369;
-            var lat2 = b.x * 0.01745329238474369;
-            var lon1 = a.y * 0.01745329238474369;
-            var lon2 = b.y * 0.01745329238474369;
+            var lat1 = a.x * Mathf.Deg2Rad;
+            var lat2 = b.x * Mathf.Deg2Rad;
+            var lon1 = a.y * Mathf.Deg2Rad;
+            var lon2 = b.y * Mathf.Deg2Rad;
 
             var x = (lon2 - lon1) * Math.Cos((lat1 + lat2) * 0.5);
             var dLat = lat2 - lat1;
@@ -60,10 +60,10 @@ namespace chat.utils
         /// </summary>
         public static double FastDistance(GPSPoint a, GPSPoint b)
         {
-            var lat1 = a.latitude * 0.01745329238474369;
-            var lat2 = b.latitude * 0.01745329238474369;
-            var lon1 = a.longitude * 0.01745329238474369;
-            var lon2 = b.longitude * 0.01745329238474369;
+            var lat1 = a.latitude * Mathf.Deg2Rad;
+            var lat2 = b.latitude * Mathf.Deg2Rad;
+            var lon1 = a.longitude * Mathf.Deg2Rad;
+            var lon2 = b.longitude * Mathf.Deg2Rad;
 
             var x = (lon2 - lon1) * Math.Cos((lat1 + lat2) * 0.5);
             var dLat = lat2 - lat1;
