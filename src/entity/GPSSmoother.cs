@@ -71,7 +71,7 @@ namespace chat.entity
             //get the median
             int size = sortedArray.Length;
             int mid = size / 2;
-            double median = (size % 2 != 0) ? (double)sortedArray[mid] : ((double)sortedArray[mid] + (double)sortedArray[mid - 1]) / 2.0d;
+            double median = (size % 2 != 0) ? sortedArray[mid] : (sortedArray[mid] + sortedArray[mid - 1]) / 2.0d;
             return median;
         }
     }

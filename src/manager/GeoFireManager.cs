@@ -292,7 +292,7 @@ namespace chat.manager
             api.ChatUserLocationContent content = (api.ChatUserLocationContent)location.content;
 
             // Users whose last action is too old are not shown at all.
-            if (AvatarManager.IsRecentEnough((long)content.lastAction))
+            if (AvatarManager.IsRecentEnough(content.lastAction))
             {
                 ChatManagers.Instance.avatarManager.RefreshUserController(key, location);
                 // A cached display name avoids a second database read for each nearby user.
@@ -346,7 +346,7 @@ namespace chat.manager
             // Age is measured in milliseconds against the device clock. For example, now 1,000,000
             // and created 400,000 give an age of 600,000, which is shown only if it is below the
             // lifespan.
-            long age = TimeUtils.GetTimestampinMS() - (long)content.created;
+            long age = TimeUtils.GetTimestampinMS() - content.created;
             if (age < ChatManagers.Instance.chatSettingsManager.GetMessageLifespan())
             {
                 string topic = ChatUtils.ExtractTopic(content.body);
@@ -366,7 +366,7 @@ namespace chat.manager
 
             api.ChatMessageLocationContent content = (api.ChatMessageLocationContent)location.content;
             // This uses the same age rule as messages, measured in milliseconds.
-            long age = TimeUtils.GetTimestampinMS() - (long)content.created;
+            long age = TimeUtils.GetTimestampinMS() - content.created;
             if (age < ChatManagers.Instance.chatSettingsManager.GetMessageLifespan())
             {
                 string topic = ChatUtils.ExtractTopic(content.body);
@@ -819,7 +819,7 @@ namespace chat.manager
         private entity.MessageBundle ConstructMessageBundle(string messageId, GeoLocation location)
         {
             api.ChatMessageLocationContent content = (api.ChatMessageLocationContent)location.content;
-            long age = TimeUtils.GetTimestampinMS() - (long)content.created;
+            long age = TimeUtils.GetTimestampinMS() - content.created;
             string topic = ChatUtils.ExtractTopic(content.body);
             entity.MessageBundle bundle = new entity.MessageBundle(content, messageId, location, topic);
             return bundle;
