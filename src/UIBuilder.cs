@@ -34,7 +34,7 @@ public class UIBuilder : MonoBehaviour
         scaler.matchWidthOrHeight = 1;
         scaler.referenceResolution = new Vector2 (1440, 2560);
 
-        var raycaster = canvas.gameObject.AddComponent<GraphicRaycaster>();
+        canvas.gameObject.AddComponent<GraphicRaycaster>();
 
         canvas.gameObject.layer = UILayerIndex;
     }

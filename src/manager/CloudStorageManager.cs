@@ -39,7 +39,6 @@ namespace chat.manager {
 					Debug.Log(task.Exception.ToString());
 				} else {
 					Debug.Log("Finished uploading...");
-					StorageMetadata metadata = task.Result;	
 					// The geofire entry is written only after the bytes are stored, so readers
 					// never see a message whose photo is missing.
 					Singleton<ChatManagers>.Instance.geofireManager.PhotoUploadedSoWriteToGeofire(messageId, geoLocation, chatMessageContent);

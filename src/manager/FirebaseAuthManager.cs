@@ -34,7 +34,6 @@ namespace chat.manager {
 
 			user = auth.CurrentUser;
 			if (user != null && !IsUserPasswordAuthedAndNotVerified()) {
-				string displayName = user.DisplayName;
 				string email = user.Email;
 				string userId = user.UserId;		
 				Debug.LogFormat("FirebaseAuthManager.GetCurrentUser: Got user with email {0} and id {1}", email, userId);

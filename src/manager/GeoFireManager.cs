@@ -819,7 +819,6 @@ namespace chat.manager
         private entity.MessageBundle ConstructMessageBundle(string messageId, GeoLocation location)
         {
             api.ChatMessageLocationContent content = (api.ChatMessageLocationContent)location.content;
-            long age = TimeUtils.GetTimestampinMS() - content.created;
             string topic = ChatUtils.ExtractTopic(content.body);
             entity.MessageBundle bundle = new entity.MessageBundle(content, messageId, location, topic);
             return bundle;

@@ -110,7 +110,7 @@ namespace chat.manager {
                 // The reference resolution is fixed at 1440x2560 whatever the device, and the
                 // match factor above decides which axis scales.
                 canvasScaler.referenceResolution = new Vector2(screenWidth, screenHeight);
-                GraphicRaycaster graphicRaycaster = canvas.gameObject.AddComponent<GraphicRaycaster>();
+                canvas.gameObject.AddComponent<GraphicRaycaster>();
 
                 // The idea is that our camera can choose to ignore this layer and save on performance
                 canvas.gameObject.layer = UILayerIndex;

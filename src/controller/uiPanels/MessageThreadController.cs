@@ -233,8 +233,7 @@ namespace chat.controller.uiPanels
                 // Cleared before the write call so a second submit can't resend the same text.
                 inputTextField.text = string.Empty;
                 // New messages are pinned to the thread's node center, not to where the device is.
-                GPSPoint gpsPoint = this.nodeCenter;
-                ChatManagers.Instance.geofireManager.DeviceWriteNewMessage(text, ChatManagers.Instance.deviceUserManager.GetDeviceID(), gpsPoint);
+                ChatManagers.Instance.geofireManager.DeviceWriteNewMessage(text, ChatManagers.Instance.deviceUserManager.GetDeviceID(), nodeCenter);
             }
         }
         private void OnSubmit(string text)
