@@ -82,7 +82,7 @@ namespace chat.manager
             var avatarController = AvatarFactory.CreateAvatarController(userLocationContent.skinName,
                 userId, 
                 new GPSPoint(location.latitude, location.longitude),
-                0);
+                TransformManager.avatarRank);
             avatarControllers.Add(userId, avatarController);
             activeRenderCount++;
             if (hideAllAvatars)
