@@ -41,8 +41,8 @@ namespace chat.manager
         public void GetConfig()
         {
             Debug.Log("GetConfig");
-            var messageUserData = root.Child(ChatConstants.CONFIG);
-            messageUserData.GetValueAsync().ContinueWithOnMainThread(x =>
+            var configPath = root.Child(ChatConstants.CONFIG);
+            configPath.GetValueAsync().ContinueWithOnMainThread(x =>
             {
                 if (x.Result == null)
                 {
@@ -204,8 +204,8 @@ namespace chat.manager
             // zero.
             int day = TimeUtils.GetDayTimestamp();
             var photoQuotaPath = root.Child(ChatConstants.GetPhotoQuotaPath());
-            var messageUserData = photoQuotaPath.Child(userId).Child(day.ToString());
-            messageUserData.GetValueAsync().ContinueWithOnMainThread(x =>
+            var todaysQuota = photoQuotaPath.Child(userId).Child(day.ToString());
+            todaysQuota.GetValueAsync().ContinueWithOnMainThread(x =>
             {
                 if (x.Result == null)
                 {
@@ -410,8 +410,8 @@ namespace chat.manager
 
         public void GetUserStaticDataQuery(string userId)
         {
-            var messageUserData = root.Child(ChatConstants.GetStaticUsersPath());
-            messageUserData.Child(userId).GetValueAsync().ContinueWithOnMainThread(x =>
+            var staticUsersPath = root.Child(ChatConstants.GetStaticUsersPath());
+            staticUsersPath.Child(userId).GetValueAsync().ContinueWithOnMainThread(x =>
             {
                 if (x.Result == null)
                 {
@@ -473,8 +473,8 @@ namespace chat.manager
         private void GetDeviceUserStaticDataQuery(api.ChatUserLocationContent chatUserLocationContent)
         {
             Debug.Log("GetDeviceUserStaticDataQuery");
-            var messageUserData = root.Child(ChatConstants.GetStaticUsersPath());
-            messageUserData.Child(ChatManagers.Instance.deviceUserManager.GetDeviceID()).GetValueAsync().ContinueWithOnMainThread(x =>
+            var staticUsersPath = root.Child(ChatConstants.GetStaticUsersPath());
+            staticUsersPath.Child(ChatManagers.Instance.deviceUserManager.GetDeviceID()).GetValueAsync().ContinueWithOnMainThread(x =>
              {
                  if (x.Result == null)
                  {
@@ -499,8 +499,8 @@ namespace chat.manager
         public void GetVoteCount(string messageId)
         {
             Debug.Log("GetVoteCount");
-            var messageUserData = root.Child(ChatConstants.GetVotesPath());
-            messageUserData.Child(messageId).GetValueAsync().ContinueWithOnMainThread(x =>
+            var votesPath = root.Child(ChatConstants.GetVotesPath());
+            votesPath.Child(messageId).GetValueAsync().ContinueWithOnMainThread(x =>
             {
                 if (x.Result == null)
                 {
@@ -542,8 +542,8 @@ namespace chat.manager
         public void GetComments(string messageId)
         {
             Debug.Log("GetComments");
-            var messageUserData = root.Child(ChatConstants.GetCommentsPath());
-            messageUserData.Child(messageId).GetValueAsync().ContinueWithOnMainThread(x =>
+            var commentsPath = root.Child(ChatConstants.GetCommentsPath());
+            commentsPath.Child(messageId).GetValueAsync().ContinueWithOnMainThread(x =>
             {
                 if (x.Result == null)
                 {
@@ -579,27 +579,27 @@ namespace chat.manager
             // The local cache takes the delta before the database write, so the UI can reflect the
             // vote without waiting for the server.
             ChatManagers.Instance.cacheManager.chatCache.SetVote(messageId, voteDelta);
-            var messageUserData = root.Child(ChatConstants.GetVotesPath());
+            var votesPath = root.Child(ChatConstants.GetVotesPath());
             // Each user has one child under the message, so a repeat vote overwrites that user's
             // earlier value rather than adding another.
-            messageUserData.Child(messageId).Child(userId).SetValueAsync(vote);
+            votesPath.Child(messageId).Child(userId).SetValueAsync(vote);
             // Only the delta goes into the running total. For example, changing an upvote (1) to a
             // downvote (-1) should pass a delta of -2.
             CastApproxVote(messageId, voteDelta);
         }
         public void CastApproxVote(string messageId, long voteDelta)
         {
-            var messageUserData = root.Child(ChatConstants.GetGeoMessagesPath());
+            var geofireCollectionPath = root.Child(ChatConstants.GetGeoMessagesPath());
             // The photo path is chosen only if OnPhotoKeyEntered has already marked this id as a
             // photo in the cache. Otherwise the delta goes to the message path.
             if (ChatManagers.Instance.cacheManager.chatCache.IsPhoto(messageId))
             {
-                messageUserData = root.Child(ChatConstants.GetGeoPhotosPath());
+                geofireCollectionPath = root.Child(ChatConstants.GetGeoPhotosPath());
             }
             // The transaction may rerun if another client changes the node at the same time. The
             // closure therefore only reads mutableData and the captured delta, never a cached
             // total.
-            messageUserData.Child(messageId).Child("content").Child("votes").RunTransaction(mutableData =>
+            geofireCollectionPath.Child(messageId).Child("content").Child("votes").RunTransaction(mutableData =>
           {
               // A missing node means nobody has voted yet, so the total starts at the delta.
               // Otherwise the delta is added to the stored value, e.g. a stored 3 with a delta of
@@ -766,8 +766,8 @@ namespace chat.manager
 
         public void GetMessageBundle(string messageId)
         {
-            var geofireUsersPath = root.Child(ChatConstants.GetGeoMessagesPath());
-            geofireUsersPath.Child(messageId).GetValueAsync().ContinueWithOnMainThread(x =>
+            var geofireMessagesPath = root.Child(ChatConstants.GetGeoMessagesPath());
+            geofireMessagesPath.Child(messageId).GetValueAsync().ContinueWithOnMainThread(x =>
            {
                if (x.Result == null)
                {
@@ -790,8 +790,8 @@ namespace chat.manager
 
             // An id is looked up in both the message and photo paths. Only the path that holds it
             // calls back, with a separate callback for photos.
-            var geofireUsersPath2 = root.Child(ChatConstants.GetGeoPhotosPath());
-            geofireUsersPath2.Child(messageId).GetValueAsync().ContinueWithOnMainThread(x =>
+            var geofirePhotosPath = root.Child(ChatConstants.GetGeoPhotosPath());
+            geofirePhotosPath.Child(messageId).GetValueAsync().ContinueWithOnMainThread(x =>
             {
                 if (x.Result == null)
                 {
@@ -834,8 +834,8 @@ namespace chat.manager
         {
             Debug.Log("GetSubscriptions");
             string userId = ChatManagers.Instance.deviceUserManager.GetDeviceID();
-            var geofireUsersPath = root.Child(ChatConstants.GetSubTopicsPath());
-            geofireUsersPath.Child(userId).GetValueAsync().ContinueWithOnMainThread(x =>
+            var subTopicsPath = root.Child(ChatConstants.GetSubTopicsPath());
+            subTopicsPath.Child(userId).GetValueAsync().ContinueWithOnMainThread(x =>
             {
                 chat.controller.TopicFilterController topicFilterController = ChatManagers.Instance.uiManager.GetTopicFilterController();
                 if (x.Result == null)
@@ -901,10 +901,10 @@ namespace chat.manager
                 }
             }
 
-            Dictionary<string, string> neighbors2 = GeohashNeighbors.GetNeighbours(newGeohash);
+            Dictionary<string, string> newNeighbors = GeohashNeighbors.GetNeighbours(newGeohash);
             foreach (string topic in topicFilterController.GetSubscriptions())
             {
-                foreach (string neighbor in neighbors2.Values)
+                foreach (string neighbor in newNeighbors.Values)
                 {
                     Firebase.Messaging.FirebaseMessaging.Subscribe(testPrefix + neighbor + chat.utils.ChatUtils.CleanTopic(topic));
                 }
@@ -946,10 +946,10 @@ namespace chat.manager
                 }
             }
 
-            Dictionary<string, string> neighbors2 = GeohashNeighbors.GetNeighbours(newGeohash);
+            Dictionary<string, string> newNeighbors = GeohashNeighbors.GetNeighbours(newGeohash);
             foreach (string topic in topicFilterController.GetSubscriptions())
             {
-                foreach (string neighbor in neighbors2.Values)
+                foreach (string neighbor in newNeighbors.Values)
                 {
                     Firebase.Messaging.FirebaseMessaging.Subscribe(testPrefix + neighbor + chat.utils.ChatUtils.CleanTopic(topic));
                 }

@@ -338,8 +338,8 @@ namespace chat.manager {
 
         public bool IsDeveloperFeedbackOnTop() {
             string topPanelName = SafePeek();
-            string changeSkinName = typeof(DeveloperFeedbackController).Name;
-            return changeSkinName.Equals(topPanelName);
+            string developerFeedbackName = typeof(DeveloperFeedbackController).Name;
+            return developerFeedbackName.Equals(topPanelName);
         }
 
         /// <summary>
