@@ -14,7 +14,7 @@ namespace chat.host
             bool simulation = Array.IndexOf(args, "--simulation") >= 0;
             bool offline = Array.IndexOf(args, "--offline") >= 0;
             bool locationOff = Array.IndexOf(args, "--location-off") >= 0;
-            HostSession session = new HostSession(simulation, offline, locationOff ? () => Input.location.SetEnabledByUser(false) : (Action)null);
+            HostSession session = new HostSession(simulation, offline, locationOff ? () => Input.location.SetEnabledByUser(false) : null);
             Console.WriteLine("> started; commands: tap, type, submit, gps, facebook, zoom, back, swipe, verify, push, net, db, wait, screen, quit");
             string line;
             while ((line = Console.ReadLine()) != null)

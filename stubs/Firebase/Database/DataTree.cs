@@ -136,7 +136,7 @@ namespace Firebase.Database
             {
                 return null;
             }
-            return hasHoles ? (object)byIndex : items;
+            return hasHoles ? byIndex : items;
         }
 
         private static bool IsTimestamp(IDictionary dictionary)
